@@ -1,0 +1,12 @@
+namespace Newtonsoft.Json.Schema {
+	/// <summary>
+	/// None is 0, so schemas get no generated id by default.
+	/// </summary>
+	public enum UndefinedSchemaIdHandling {
+		None = 0,
+		UseTypeName = 1,
+		UseAssemblyQualifiedName = 2,
+	}
+
+	public delegate void ValidationEventHandler(object sender, ValidationEventArgs e);
+}

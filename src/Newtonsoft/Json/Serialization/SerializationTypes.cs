@@ -1,0 +1,14 @@
+using System;
+
+namespace Newtonsoft.Json.Serialization {
+	/// <summary>
+	/// Maps a CLR type to the contract that controls its serialization.
+	/// </summary>
+	public interface IContractResolver {
+		JsonContract ResolveContract(Type type);
+	}
+
+	internal interface IMetadataTypeAttribute {
+		Type MetadataClassType { get; }
+	}
+}
