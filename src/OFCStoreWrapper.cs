@@ -64,7 +64,7 @@ public class OFCStoreWrapper{
 	}
 
     public static void RestorePurchases() {
-        
+        IAP.restoreCompletedTransactions(RestorePurchase);
 	}
 
     private static void RestorePurchase(string productId) {

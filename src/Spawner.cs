@@ -197,7 +197,7 @@ public class Spawner : MonoBehaviour
         Node n = nodeObject.GetComponent<Node>();
         n.GridX = sqr.GridX;
         n.GridY = sqr.GridY;
-        n.IndexInSquare = sqr.SpawnedNodes.IndexOf(n);
+        n.IndexInSquare = sqr.SpawnedNodes.Count;
         n.InitRandomizers(new System.Random(baseRand.Next()+n.IndexInSquare));
         sqr.SpawnedNodes.Add(n);
 

@@ -22,7 +22,7 @@ public class StartNode : MonoBehaviour
         Square sqr = Game.grid.GetSquareFromGridPosition(0, 0);
         Node node = GetComponent<Node>();
         sqr.SpawnedNodes.Add(node);
-        System.Random rand = new System.Random(Game.GameRandomizer.GetTileSeed(0, node.IndexInSquare));
+        System.Random rand = new System.Random(Game.GameRandomizer.GetTileSeed(0, Index));
 
         
         if (GameSettings.CurrentMode == GameMode.OneNode)

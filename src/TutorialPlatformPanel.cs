@@ -66,7 +66,7 @@ public class TutorialPlatformPanel : MonoBehaviour
 
 		isJumping = false;
 
-		if(curState == TutorialState.Jump){
+		if(curState == TutorialState.Start){
 			// Needs more than two jumps in all before moving on.
 			if(totalJumps > 2){
 				curState = TutorialState.JumpLong;

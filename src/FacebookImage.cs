@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// A friend's profile picture on a highscore row.
+/// </summary>
+public class FacebookImage : MonoBehaviour
+{
+}

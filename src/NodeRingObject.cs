@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Marks a Dangerous collider as the ring of a node: touching it is a NodeRing death (LocalPlayer).
+/// </summary>
+public class NodeRingObject : MonoBehaviour {
+}
