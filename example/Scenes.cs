@@ -350,6 +350,7 @@ public static class Scenes
         GameObject aim = Go("JumpAngle", root.transform);
         p.playerAngleHandler = aim.AddComponent<PlayerAngleHandler>();
         p.playerAngleHandler.player = p;
+        p.playerAngleHandler.jumpAngleRotationSpeed = 12f;
         p.playerAngleHandler.lineRenderer = aim.AddComponent<LineRenderer>();
         p.playerAngleHandler.JumpDirStart = aim.transform;
 
