@@ -66,7 +66,8 @@ public class BranchingSpline : MonoBehaviour
                 return; // the end of an open spline
             float knot = next < knots.Length ? knots[next] : 1f;
             float gap = Mathf.Abs(knot - param.parameter) * s.Length;
-            if (distance < gap)
+            // Stopping closer to the node than the search's tolerance above would leave the walker stuck short of it.
+            if (distance < gap - 2e-6f * s.Length)
             {
                 param.parameter += (up ? distance : -distance) / s.Length;
                 return;

@@ -19,10 +19,11 @@ namespace UnityEngine
             set { Advance(); position = value; }
         }
 
+        // Like Unity: a stopped source starts at the time set on it (0 after Stop or its end); a playing one restarts.
         public void Play()
         {
+            if (isPlaying) position = 0f;
             playing = clip != null;
-            position = 0f;
             stamp = Time.time;
         }
 

@@ -1,0 +1,40 @@
+using System;
+using System.Linq;
+using Example;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in and the game keep static state, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// Each test starts from a fresh engine (no objects, PlayerPrefs empty) with the host's setup done.
+public abstract class GameTest
+{
+	protected GameTest()
+	{
+		Host.Reset();
+		Setup.Init();
+	}
+
+	// Typed commands, one a line, as the program takes them; returns what they printed.
+	protected static string Run(params string[] lines) =>
+		string.Join("\n", lines.Select(Commands.Run).Where(o => o != ""));
+
+	protected static void Load(string scene)
+	{
+		Application.LoadLevel(scene);
+		Host.Frame();
+	}
+
+	// Runs frames (with a short pause each, so backend answers arrive) until cond holds.
+	protected static bool WaitFor(Func<bool> cond, int maxFrames = 600)
+	{
+		for (int i = 0; i < maxFrames; i++)
+		{
+			if (cond()) return true;
+			Host.Frame();
+			System.Threading.Thread.Sleep(1);
+		}
+		return cond();
+	}
+}
