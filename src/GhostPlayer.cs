@@ -160,6 +160,7 @@ public class GhostPlayer : BasePlayer
         {
             // Restarts the ghost with the new recording, then skips ahead so it is in step with
             // the running game.
+            MainGhost.gameObject.SetActive(true);
             MainGhost.Start();
             MainGhost.SetStartRecordingIndex();
         }

@@ -27,7 +27,7 @@ public class Grid {
     public void AddRow() {
         for (int gx = MinX; gx < MinX + Columns; gx++) {
             Square sqr = new Square(gx * N - N / 2, rows * N, gx, rows);
-            sqr.Rand = new System.Random(Game.GameRandomizer.GetTileSeed(sqr.x, sqr.y));
+            sqr.Rand = new System.Random(Game.GameRandomizer.GetTileSeed(gx, rows));
             sqr.Init();
             Fill(sqr, GameSettings.SqrLevels, GameSettings.SqrRandomRange, GameSettings.SqrEdgeMargin, GameSettings.NodeMinSize, GameSettings.NodeMaxSize);
             SqrGrid.Add(sqr);
