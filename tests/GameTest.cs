@@ -26,10 +26,12 @@ public abstract class GameTest
 		Host.Frame();
 	}
 
-	// Runs frames (with a short pause each, so backend answers arrive) until cond holds.
+	// Runs frames (with a short pause each, so backend answers arrive) until cond holds; a busy
+	// machine gets at least 5 s.
 	protected static bool WaitFor(Func<bool> cond, int maxFrames = 600)
 	{
-		for (int i = 0; i < maxFrames; i++)
+		var clock = System.Diagnostics.Stopwatch.StartNew();
+		for (int i = 0; i < maxFrames || clock.ElapsedMilliseconds < 5000; i++)
 		{
 			if (cond()) return true;
 			Host.Frame();
