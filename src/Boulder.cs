@@ -7,16 +7,13 @@ public class Boulder : MonoBehaviour {
     public Vector2 velocity;
     public float spin = 90f;
     public float lifeTime = 8f;
-    private float endTime;
 
     void Start() {
-        endTime = Time.time + lifeTime;
+        Destroy(gameObject, lifeTime);
     }
 
     void FixedUpdate() {
         rigidbody2D.MovePosition(rigidbody2D.position + velocity * Time.fixedDeltaTime);
         rigidbody2D.MoveRotation(rigidbody2D.rotation + spin * Time.fixedDeltaTime);
-        if (Time.time > endTime)
-            Destroy(gameObject);
     }
 }
