@@ -77,10 +77,11 @@ public static class Setup
 
     static readonly HttpClient http = new HttpClient();
 
-    static JObject Post(string path, JObject body)
+    // A call to the backend stand-in in its own protocol (the tests ask it too).
+    public static JToken Post(string path, JObject body)
     {
         var content = new StringContent(body.ToString(), Encoding.UTF8, "application/json");
-        return JObject.Parse(http.PostAsync(Backend.Url + path, content).Result.Content.ReadAsStringAsync().Result);
+        return JToken.Parse(http.PostAsync(Backend.Url + path, content).Result.Content.ReadAsStringAsync().Result);
     }
 }
 

@@ -26,6 +26,18 @@ public abstract class GameTest
 		Host.Frame();
 	}
 
+	// What the engine logs (standard output and error) while a runs.
+	protected static string Log(Action a)
+	{
+		var w = new System.IO.StringWriter();
+		var (o, e) = (Console.Out, Console.Error);
+		Console.SetOut(w);
+		Console.SetError(w);
+		try { a(); }
+		finally { Console.SetOut(o); Console.SetError(e); }
+		return w.ToString();
+	}
+
 	// Runs frames (with a short pause each, so backend answers arrive) until cond holds; a busy
 	// machine gets at least 5 s.
 	protected static bool WaitFor(Func<bool> cond, int maxFrames = 600)

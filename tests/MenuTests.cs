@@ -1,7 +1,5 @@
 using System;
 using System.Linq;
-using System.Net.Http;
-using System.Text;
 using System.Text.RegularExpressions;
 using Example;
 using Newtonsoft.Json.Linq;
@@ -40,22 +38,6 @@ public abstract class MenuTestBase : GameTest
 		return Text("ModeName");
 	}
 
-	// What the engine logs (standard output and error) while a runs.
-	protected static string Log(Action a)
-	{
-		var w = new System.IO.StringWriter();
-		var (o, e) = (Console.Out, Console.Error);
-		Console.SetOut(w);
-		Console.SetError(w);
-		try { a(); }
-		finally { Console.SetOut(o); Console.SetError(e); }
-		return w.ToString();
-	}
-
-	static readonly HttpClient http = new HttpClient();
-
-	protected static JToken Post(string path, JObject body) =>
-		JToken.Parse(http.PostAsync(Setup.Backend.Url + path, new StringContent(body.ToString(), Encoding.UTF8, "application/json")).Result.Content.ReadAsStringAsync().Result);
 }
 
 public class MenuTests : MenuTestBase

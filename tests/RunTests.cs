@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using Example;
 using Newtonsoft.Json.Linq;
@@ -75,56 +74,46 @@ public class RunTests : GameTest
 	[Fact]
 	public void PlayARun()
 	{
-		var log = new StringWriter();
-		TextWriter stdout = Console.Out;
-		Console.SetOut(log);
-		try
+		LocalPlayer p = null;
+		Assert.Contains("speed 45", Log(() => p = Play(GameMode.Easy))); // the landing's shake, as the stand-in logs it
+		Transform rock = GameObject.Find("rock10").transform;
+		float Way(int frames)
 		{
-			LocalPlayer p = Play(GameMode.Easy);
-			Assert.Contains("speed 45", log.ToString()); // the landing's shake, as the stand-in logs it
-			Transform rock = GameObject.Find("rock10").transform;
-			float Way(int frames)
-			{
-				float from = p.positionParam;
-				Host.Frames(frames);
-				Assert.InRange(Dist(p.transform, rock), 43f, 44f);
-				return Mathf.Repeat(p.positionParam - from + 0.5f, 1f) - 0.5f;
-			}
-			float way = Way(20);
-			Assert.NotEqual(0f, way);
-			Assert.True(Game.timer > 0.5f);
-			Assert.Equal(Game.timer.ToString("0.00"), Game.Instance.Timer.text);
-			Tap(KeyCode.Z);
-			Assert.True(p.flipped);
-			Assert.Equal(-Math.Sign(way), Math.Sign(Way(10)));
-
-			float y = p.transform.position.y;
-			Assert.True(Boost(6));
-			Assert.True(!p.isSurfaced && p.transform.position.y > y + 10f);
-			Assert.False(p.jumping || p.jetPack.Flame.enabled);
-			Assert.True(Boost() && Boost());
-			Assert.False(Boost());
-			y = p.transform.position.y;
-			Host.Frames(30);
-			Assert.True(p.transform.position.y < y - 10f);
-			Assert.True(Host.RunUntil(() => rock.position.y < -70f, 120));
-
-			// A ledge from the level brought under the falling runner.
-			p = Play(GameMode.Easy, false);
-			Host.Frames(3);
-			Node ledge = Nodes().First(n => n.spline && n.GetComponentsInChildren<TimeCapsule>().Length > 0);
-			TimeCapsule[] capsules = ledge.GetComponentsInChildren<TimeCapsule>();
-			ledge.transform.position = new Vector3(0f, 10f, 0f);
-			Assert.True(Host.RunUntil(() => p.isSurfaced, 60));
-			Assert.Equal(ledge.spline.Length, p.currentSplineLength);
-			Assert.True(Host.RunUntil(() => capsules.All(c => !c.gameObject.activeSelf), 600));
-			Assert.Equal(capsules.Sum(c => c.Scale) * 0.2f, Game.BonusTime, 3);
-			Assert.True(p.isSurfaced && !p.isDead);
+			float from = p.positionParam;
+			Host.Frames(frames);
+			Assert.InRange(Dist(p.transform, rock), 43f, 44f);
+			return Mathf.Repeat(p.positionParam - from + 0.5f, 1f) - 0.5f;
 		}
-		finally
-		{
-			Console.SetOut(stdout);
-		}
+		float way = Way(20);
+		Assert.NotEqual(0f, way);
+		Assert.True(Game.timer > 0.5f);
+		Assert.Equal(Game.timer.ToString("0.00"), Game.Instance.Timer.text);
+		Tap(KeyCode.Z);
+		Assert.True(p.flipped);
+		Assert.Equal(-Math.Sign(way), Math.Sign(Way(10)));
+
+		float y = p.transform.position.y;
+		Assert.True(Boost(6));
+		Assert.True(!p.isSurfaced && p.transform.position.y > y + 10f);
+		Assert.False(p.jumping || p.jetPack.Flame.enabled);
+		Assert.True(Boost() && Boost());
+		Assert.False(Boost());
+		y = p.transform.position.y;
+		Host.Frames(30);
+		Assert.True(p.transform.position.y < y - 10f);
+		Assert.True(Host.RunUntil(() => rock.position.y < -70f, 120));
+
+		// A ledge from the level brought under the falling runner.
+		p = Play(GameMode.Easy, false);
+		Host.Frames(3);
+		Node ledge = Nodes().First(n => n.spline && n.GetComponentsInChildren<TimeCapsule>().Length > 0);
+		TimeCapsule[] capsules = ledge.GetComponentsInChildren<TimeCapsule>();
+		ledge.transform.position = new Vector3(0f, 10f, 0f);
+		Assert.True(Host.RunUntil(() => p.isSurfaced, 60));
+		Assert.Equal(ledge.spline.Length, p.currentSplineLength);
+		Assert.True(Host.RunUntil(() => capsules.All(c => !c.gameObject.activeSelf), 600));
+		Assert.Equal(capsules.Sum(c => c.Scale) * 0.2f, Game.BonusTime, 3);
+		Assert.True(p.isSurfaced && !p.isDead);
 	}
 
 	// J7: one seed places the same nodes (prefab, place, size), another seed others; the unique node

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using Example;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -30,7 +31,7 @@ public class ServiceTests : MenuTestBase
 		Game.timer = 90f; // as if it had survived 90 s
 		Game.player.Die("death_Pool");
 		long me = OFCAuthWizard.Instance.UserId;
-		Assert.True(WaitFor(() => Post("Highscore/GetUserHighscores/", new JObject { ["UserId"] = me })["Highscore"].Any(), 100));
+		Assert.True(WaitFor(() => Setup.Post("Highscore/GetUserHighscores/", new JObject { ["UserId"] = me })["Highscore"].Any(), 100));
 		GhostPlayer.TempRecording = "";
 		PlayerPrefs.SetInt("tutorialDone", 1);
 		PlayerPrefs.SetInt("lastSelectedMode", 2);
@@ -85,12 +86,12 @@ public class ServiceTests : MenuTestBase
 		Run("set Name Zed", "click Save", "click Back", "wait 5");
 		Assert.False(Shown("NamePrompt"));
 		var device = new JObject { ["DeviceId"] = PlayerPrefs.GetString("deviceId") };
-		Assert.True(WaitFor(() => (string)Post("User/Authenticate/", device)["Name"] == "Zed", 100));
+		Assert.True(WaitFor(() => (string)Setup.Post("User/Authenticate/", device)["Name"] == "Zed", 100));
 		PlayerPrefs.SetInt("suit", 2);
 		PlayerPrefs.SetInt("rocket", 1);
 		FriendsWrapper.FacebookConnect();
 		var me = new JObject { ["FriendsId"] = new JArray("1001") };
-		Assert.True(WaitFor(() => Post("User/GetFriendsInfoFacebook/", me)["Friends"].Any(f => (long)f["UserId"] == auth.UserId && (int)f["Model"] == 2 && (int)f["Gear"] == 1), 100));
+		Assert.True(WaitFor(() => Setup.Post("User/GetFriendsInfoFacebook/", me)["Friends"].Any(f => (long)f["UserId"] == auth.UserId && (int)f["Model"] == 2 && (int)f["Gear"] == 1), 100));
 	}
 
 	// GlobalHighscores: a download is kept in PlayerPrefs for 10 minutes and read back (hundredths, version 9 only),
