@@ -1,6 +1,4 @@
-using System;
 using System.Collections;
-using HTTP;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 
@@ -18,21 +16,21 @@ public class HighscoreService
 		data.Add("Seed", seed);
 		data.Add("Score", score);
 		data.Add("Recording", recording);
-		Post("Highscore/UploadHighscore/", data, text => { });
+		OFCAuthWizard.Post("Highscore/UploadHighscore/", data, text => { });
 	}
 
 	public static void GetGlobalHighscore(GameMode mode)
 	{
 		Hashtable data = new Hashtable(1);
 		data.Add("GameMode", (int)mode);
-		Post("Highscore/GetGlobalHighscores/", data, text => GlobalHighscores.HighscoresDownloaded(mode, JArray.Parse(text)));
+		OFCAuthWizard.Post("Highscore/GetGlobalHighscores/", data, text => GlobalHighscores.HighscoresDownloaded(mode, JArray.Parse(text)));
 	}
 
 	public static void DownloadFriendHighscores(long userId)
 	{
 		Hashtable data = new Hashtable(1);
 		data.Add("UserId", userId);
-		Post("Highscore/GetUserHighscores/", data, text => GlobalHighscores.AddFacebookInfo(JObject.Parse(text)));
+		OFCAuthWizard.Post("Highscore/GetUserHighscores/", data, text => GlobalHighscores.AddFacebookInfo(JObject.Parse(text)));
 	}
 
 	/// <summary>
@@ -43,7 +41,7 @@ public class HighscoreService
 		Hashtable data = new Hashtable(2);
 		data.Add("Token", OFCAuthWizard.Instance.AuthToken);
 		data.Add("GameMode", (int)mode);
-		Post("Highscore/GetLocalUserHighscore/", data, LocalUserHighscoreDownloaded);
+		OFCAuthWizard.Post("Highscore/GetLocalUserHighscore/", data, LocalUserHighscoreDownloaded);
 	}
 
 	private static void LocalUserHighscoreDownloaded(string text)
@@ -64,16 +62,6 @@ public class HighscoreService
 	{
 		Hashtable data = new Hashtable(1);
 		data.Add("HighscoreId", highscoreId);
-		Post("Highscore/GetGhost/", data, text => GhostPlayer.OnGhostFileLoaded(JObject.Parse(text).Value<string>("Recording")));
-	}
-
-	private static void Post(string path, Hashtable data, Action<string> onSuccess)
-	{
-		Request request = new Request("POST", OFCAuthWizard.Endpoint + path, data);
-		request.maximumRetryCount = 2;
-		request.Send(r => {
-			if (r.response != null)
-				onSuccess(r.response.Text);
-		}, 3000);
+		OFCAuthWizard.Post("Highscore/GetGhost/", data, text => GhostPlayer.OnGhostFileLoaded(JObject.Parse(text).Value<string>("Recording")));
 	}
 }

@@ -40,16 +40,12 @@ public class OFCAuthWizard : MonoBehaviour
 		}
 		Hashtable data = new Hashtable(1);
 		data.Add("DeviceId", deviceId);
-		Request request = new Request("POST", Endpoint + "User/Authenticate/", data);
-		request.maximumRetryCount = 2;
-		request.Send(Authenticated, 3000);
+		Post("User/Authenticate/", data, Authenticated);
 	}
 
-	void Authenticated(Request request)
+	void Authenticated(string text)
 	{
-		if (request.response == null)
-			return;
-		JObject o = JObject.Parse(request.response.Text);
+		JObject o = JObject.Parse(text);
 		AuthToken = o.Value<string>("Token");
 		UserId = o.Value<long>("UserId");
 		IsAuthenticated = true;
@@ -79,8 +75,19 @@ public class OFCAuthWizard : MonoBehaviour
 		Hashtable data = new Hashtable(2);
 		data.Add("Token", AuthToken);
 		data.Add("Name", name);
-		Request request = new Request("POST", Endpoint + "User/SetUserName/", data);
+		Post("User/SetUserName/", data, text => { });
+	}
+
+	/// <summary>
+	/// POSTs data to a backend path; onSuccess gets the answer, a failed call is dropped.
+	/// </summary>
+	public static void Post(string path, Hashtable data, Action<string> onSuccess)
+	{
+		Request request = new Request("POST", Endpoint + path, data);
 		request.maximumRetryCount = 2;
-		request.Send(r => { }, 3000);
+		request.Send(r => {
+			if (r.response != null)
+				onSuccess(r.response.Text);
+		}, 3000);
 	}
 }
