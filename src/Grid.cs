@@ -24,7 +24,7 @@ public class Grid {
             AddRow();
     }
 
-    public void AddRow() {
+    private void AddRow() {
         for (int gx = MinX; gx < MinX + Columns; gx++) {
             Square sqr = new Square(gx * N - N / 2, rows * N, gx, rows);
             sqr.Rand = new System.Random(Game.GameRandomizer.GetTileSeed(gx, rows));

@@ -7,7 +7,7 @@ using UnityEngine;
 public class LinkedNode : MonoBehaviour {
     public SquareLinkType LinkType;
     public LineRenderer Line;
-    [HideInInspector] public Node Target;
+    private Node Target;
 
     // Links the square's linked nodes; waits (SpawnedLinks stays false) until a neighbour has spawned.
     public static void InitSquare(Square square) {

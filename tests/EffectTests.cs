@@ -30,7 +30,7 @@ public class EffectTests : GameTest
 	static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f) =>
 		Assert.True((expected - actual).magnitude < tolerance, "expected " + expected + ", got " + actual);
 
-	// J22 in the scenes: a key presses its button (OnButton), the mode cube wobbles, the graphics follow the runner.
+	// Effects in the scenes: a key presses its button (OnButton), the mode cube wobbles, the graphics follow the runner.
 	[Fact]
 	public void Effects_InMenuAndRun()
 	{
@@ -57,7 +57,7 @@ public class EffectTests : GameTest
 		Assert.Equal(2f, graphics.localPosition.x, 2);
 	}
 
-	// J22 on built objects: vertex jitter and its explosion, wobbler, beam fill, rotation, seeded start rotations.
+	// Effects on built objects: vertex jitter and its explosion, wobbler, beam fill, rotation, seeded start rotations.
 	[Fact]
 	public void Effects_OnObjects()
 	{
@@ -67,7 +67,7 @@ public class EffectTests : GameTest
 		var jitter = filter.gameObject.AddComponent<VertexJitter>();
 		jitter.strength = 0.1f;
 		jitter.randomRatio = 0;
-		Host.Frames(6);
+		Run("wait 6");
 		Mesh mesh = jitter.mesh;
 		Assert.All(mesh.vertices.Zip(new[] { Vector3.right, Vector3.up, Vector3.left, Vector3.down }), p => Near(p.Second, p.First, 0.35f));
 		Assert.Contains(mesh.vertices, v => v.magnitude != 1f);
@@ -84,7 +84,7 @@ public class EffectTests : GameTest
 		spinner.zSpeed = 90f;
 		var laser = ((Transform)Object.Instantiate(Prefabs.LaserEnemy)).GetComponent<Rotate>();
 		laser.zSpeed = 90f;
-		Host.Frames(60);
+		Run("wait 60");
 		float t = 0.5f + 1f; // the wobbler's clock starts at 0.5
 		Near(new Vector3(5f, 1f - 2f * Mathf.PingPong(t * 0.2f, 1f), 0f), wobbler.transform.localPosition, 0.02f);
 		Assert.InRange(Mathf.Repeat(wobbler.transform.eulerAngles.z + 180f, 360f) - 180f + 10f - 20f * Mathf.PingPong(t * 0.3f, 1f), -0.3f, 0.3f);
@@ -101,11 +101,11 @@ public class EffectTests : GameTest
 		var ledge = (Transform)Object.Instantiate(Prefabs.Nodes.First(n => n.name == "ledge45"));
 		ledge.rigidbody2D.rotation = 10f;
 		ledge.GetComponent<StartWithRotationOffset>().Randomize(new System.Random(7));
-		Host.Frames(2);
+		Run("wait 2");
 		Assert.Equal(10f - 25f + 50f * (float)new System.Random(7).NextDouble(), ledge.rigidbody2D.rotation, 2);
 	}
 
-	// J23: animators along a straight spline (position, phase offset, closest point, custom value, car offset, gravity).
+	// Spline examples: animators along a straight spline (position, phase offset, closest point, custom value, car offset, gravity).
 	[Fact]
 	public void Splines_Animators()
 	{
@@ -128,7 +128,7 @@ public class EffectTests : GameTest
 		var body = Add<Rigidbody>("Body", new Vector3(10f, 5f, 0f));
 		body.mass = 2f;
 		body.gameObject.AddComponent<SplineGravitySimulator>().spline = line;
-		Host.Frames(60);
+		Run("wait 60");
 		Near(new Vector3(5f, 0f, 0f), anim.transform.position);
 		Near(Vector3.right, anim.transform.forward);
 		Near(new Vector3(9f, 0f, 0f), follow.transform.position, 0.05f);
@@ -141,7 +141,7 @@ public class EffectTests : GameTest
 		Assert.Equal(10f, body.position.x, 3);
 	}
 
-	// J23: nodes added and removed at runtime, a walk across a branching junction, mesh modifiers, vector interpolation.
+	// Spline examples: nodes added and removed at runtime, a walk across a branching junction, mesh modifiers, vector interpolation.
 	[Fact]
 	public void Splines_NodesBranchesModifiersInterpolation()
 	{

@@ -42,7 +42,7 @@ public abstract class MenuTestBase : GameTest
 
 public class MenuTests : MenuTestBase
 {
-	// J1: first launch and later launches counted apart, an ad cached unless ads are removed, the menu after 1.5 s.
+	// Splash: first launch and later launches counted apart, an ad cached unless ads are removed, the menu after 1.5 s.
 	[Fact]
 	public void SplashCountsLaunchCachesAdAndOpensMenu()
 	{
@@ -60,7 +60,7 @@ public class MenuTests : MenuTestBase
 		Assert.Equal(first + 1, Metric("flow.firstLaunch"));
 	}
 
-	// J2: the buttons switch pages after the set delay; name and apparel prompts; first and later apparel visits counted apart.
+	// Menu pages: the buttons switch pages after the set delay; name and apparel prompts; first and later apparel visits counted apart.
 	[Fact]
 	public void MenuButtonsSwitchPagesWithPromptsAndMetrics()
 	{
@@ -84,7 +84,7 @@ public class MenuTests : MenuTestBase
 		Assert.Equal((flow + 1, plain + 1), (Metric("flow.enteredCustomizeMenu"), Metric("enteredCustomizeMenu")));
 	}
 
-	// J3: one interstitial per menu, none once ad removal is owned; RemoveAds refused keeps the button, paid hides it.
+	// Ads: one interstitial per menu, none once ad removal is owned; RemoveAds refused keeps the button, paid hides it.
 	[Fact]
 	public void AdsShowOncePerMenuAndRemoveAdsNeedsPayment()
 	{
@@ -102,7 +102,7 @@ public class MenuTests : MenuTestBase
 		Assert.DoesNotContain("show interstitial", log);
 	}
 
-	// J4: the face shows name, description, best and average; the list wraps; an unowned mode is viewed, bought, then played.
+	// Mode cube: the face shows name, description, best and average; the list wraps; an unowned mode is viewed, bought, then played.
 	[Fact]
 	public void ModeCubeShowsModeAndBuysIt()
 	{
@@ -128,7 +128,7 @@ public class MenuTests : MenuTestBase
 		Assert.True(Counted("modesPurchasedMenu.Nightmare", bought + 1));
 	}
 
-	// J4 rules: Doom right after Nightmare; DontTouchGround last without the tutorial; SecretA after Doom once every
+	// Mode list: Doom right after Nightmare; DontTouchGround last without the tutorial; SecretA after Doom once every
 	// middle death flag is set, SecretB before FeverDream once every middle unique-node flag is set.
 	[Fact]
 	public void ModeListPlacesDoomAndUnlocksSecretModes()
@@ -148,7 +148,7 @@ public class MenuTests : MenuTestBase
 			new[] { Text("ModeName"), Scroll("ScrollLeft"), Scroll("ScrollLeft"), Scroll("ScrollLeft") });
 	}
 
-	// J5: a new player gets the tutorial first, then the chosen mode; Play draws a random seed; Challenge takes the own best's
+	// Starting a game: a new player gets the tutorial first, then the chosen mode; Play draws a random seed; Challenge takes the own best's
 	// seed; View of an unowned mode plays its demo recording, the ghost as the player.
 	[Fact]
 	public void PlayStartsTutorialFirstThenRandomOrBestSeed()
@@ -179,7 +179,7 @@ public class MenuTests : MenuTestBase
 		GhostPlayer.ViewMode = false;
 	}
 
-	// J15: sliders and toggles apply at once, Save keeps them in PlayerPrefs, Restore purchases gives back a bought mode.
+	// Settings: sliders and toggles apply at once, Save keeps them in PlayerPrefs, Restore purchases gives back a bought mode.
 	[Fact]
 	public void SettingsApplyAtOnceSaveAndRestorePurchases()
 	{
@@ -200,7 +200,7 @@ public class MenuTests : MenuTestBase
 		(Settings.Volume, Settings.MusicVolume, Settings.TargetFrameRate, Settings.TimerEnabled, Settings.UseLights) = (1f, 1f, 60, true, true);
 	}
 
-	// J16: suits and rockets browse with wrap; an unowned suit is not saved and its purchase is refused; once paid it saves.
+	// Apparel: suits and rockets browse with wrap; an unowned suit is not saved and its purchase is refused; once paid it saves.
 	[Fact]
 	public void ApparelSavesOnlyFreeOrOwned()
 	{
@@ -221,7 +221,7 @@ public class MenuTests : MenuTestBase
 		SkinHandler.SelectedSuit = SkinHandler.Suit.Standard;
 	}
 
-	// J17: the menu starts the store: every product listed; free modes owned unpaid, a paid mode only once its purchase is paid.
+	// Store: the menu starts the store: every product listed; free modes owned unpaid, a paid mode only once its purchase is paid.
 	[Fact]
 	public void StoreListsProductsAndOwnsFreeModes()
 	{

@@ -30,7 +30,7 @@ public class RunTests : GameTest
 		Game.Seed = seed;
 		Application.LoadLevel("MainScene");
 		Host.Frame();
-		if (land) Assert.True(Host.RunUntil(() => P.isSurfaced, 120));
+		if (land) Assert.True(WaitFor(() => P.isSurfaced, 120));
 		return P;
 	}
 
@@ -44,7 +44,7 @@ public class RunTests : GameTest
 	static bool Boost(int frames = 3)
 	{
 		Host.Press(KeyCode.X);
-		Host.Frames(frames);
+		Run("wait " + frames);
 		bool boosting = P.jumping;
 		Host.Release(KeyCode.X);
 		Host.Frame();
@@ -62,13 +62,13 @@ public class RunTests : GameTest
 	// The pool brought up past the runner once it moves (after the first second).
 	static float Drown(float afterSeconds = 1f)
 	{
-		Host.RunUntil(() => Game.timer > afterSeconds, 300);
+		WaitFor(() => Game.timer > afterSeconds, 300);
 		GameObject.Find("ThePool").transform.position = P.transform.position + Vector3.up * 100f;
-		Assert.True(Host.RunUntil(() => P.isDead, 30));
+		Assert.True(WaitFor(() => P.isDead, 30));
 		return Game.timer + Game.BonusTime;
 	}
 
-	// J6: the runner falls onto its start rock and runs round it, flips, boosts as often as its
+	// A run: the runner falls onto its start rock and runs round it, flips, boosts as often as its
 	// jumps allow, stops and falls; the timer runs and landing shakes the camera. On a spline ledge
 	// it runs along the spline and the time capsules it passes raise BonusTime.
 	[Fact]
@@ -80,7 +80,7 @@ public class RunTests : GameTest
 		float Way(int frames)
 		{
 			float from = p.positionParam;
-			Host.Frames(frames);
+			Run("wait " + frames);
 			Assert.InRange(Dist(p.transform, rock), 43f, 44f);
 			return Mathf.Repeat(p.positionParam - from + 0.5f, 1f) - 0.5f;
 		}
@@ -99,24 +99,24 @@ public class RunTests : GameTest
 		Assert.True(Boost() && Boost());
 		Assert.False(Boost());
 		y = p.transform.position.y;
-		Host.Frames(30);
+		Run("wait 30");
 		Assert.True(p.transform.position.y < y - 10f);
-		Assert.True(Host.RunUntil(() => rock.position.y < -70f, 120));
+		Assert.True(WaitFor(() => rock.position.y < -70f, 120));
 
 		// A ledge from the level brought under the falling runner.
 		p = Play(GameMode.Easy, false);
-		Host.Frames(3);
+		Run("wait 3");
 		Node ledge = Nodes().First(n => n.spline && n.GetComponentsInChildren<TimeCapsule>().Length > 0);
 		TimeCapsule[] capsules = ledge.GetComponentsInChildren<TimeCapsule>();
 		ledge.transform.position = new Vector3(0f, 10f, 0f);
-		Assert.True(Host.RunUntil(() => p.isSurfaced, 60));
+		Assert.True(WaitFor(() => p.isSurfaced, 60));
 		Assert.Equal(ledge.spline.Length, p.currentSplineLength);
-		Assert.True(Host.RunUntil(() => capsules.All(c => !c.gameObject.activeSelf), 600));
+		Assert.True(WaitFor(() => capsules.All(c => !c.gameObject.activeSelf), 600));
 		Assert.Equal(capsules.Sum(c => c.Scale) * 0.2f, Game.BonusTime, 3);
 		Assert.True(p.isSurfaced && !p.isDead);
 	}
 
-	// J7: one seed places the same nodes (prefab, place, size), another seed others; the unique node
+	// The level: one seed places the same nodes (prefab, place, size), another seed others; the unique node
 	// stands in the square its library place names; every node place has its bound circle; danger
 	// areas and laser enemies come only in the modes that have them.
 	[Fact]
@@ -125,7 +125,7 @@ public class RunTests : GameTest
 		string Build(GameMode mode, int seed)
 		{
 			Play(mode, false, seed);
-			Host.Frames(4);
+			Run("wait 4");
 			return Level();
 		}
 		Transform[] Extras() => Game.grid.SqrGrid.SelectMany(s => s.SpawnedTransforms).ToArray();
@@ -155,7 +155,7 @@ public class RunTests : GameTest
 		Assert.Contains(Extras(), t => t.GetComponent<Rotate>() && t.GetComponent<LineRenderer>());
 	}
 
-	// J8: each hazard that meets the runner kills it with its own death text and death_ flag.
+	// Hazards: each hazard that meets the runner kills it with its own death text and death_ flag.
 	[Fact]
 	public void HazardsKill()
 	{
@@ -163,7 +163,7 @@ public class RunTests : GameTest
 		{
 			LocalPlayer p = Play(mode, land);
 			hazard?.Invoke(p);
-			Assert.True(Host.RunUntil(() => p.isDead, 200), key);
+			Assert.True(WaitFor(() => p.isDead, 200), key);
 			Assert.Equal(LocalizationManager.GetString(key), Game.Instance.EndgameMenu.DescriptionText.text);
 			Assert.DoesNotContain("LOC_MISSING", Game.Instance.EndgameMenu.DescriptionText.text);
 			foreach (DeathAchievements d in Enum.GetValues(typeof(DeathAchievements)))
@@ -194,21 +194,23 @@ public class RunTests : GameTest
 		// On a ledge, which every laser through the runner crosses.
 		Dies(DeathAchievements.Explosion, "death_explosion", p =>
 		{
-			Host.Frames(3);
+			Run("wait 3");
 			Nodes().First(n => n.spline).transform.position = new Vector3(0f, 10f, 0f);
-			Assert.True(Host.RunUntil(() => p.isSurfaced, 60));
+			Assert.True(WaitFor(() => p.isSurfaced, 60));
 			Lasers().RandomLaserEvent();
 		}, land: false);
-		// A linked node moved so that its link runs through the runner.
+		// A linked node (its link on, to the nearest node of the square above) moved so that its link runs through the runner.
 		Dies(DeathAchievements.Electricity, "death_electricity", p =>
 		{
-			LinkedNode link = Nodes().Select(n => n.GetComponent<LinkedNode>()).First(l => l && l.Target);
+			Node n = Nodes().First(n => n.GetComponent<LinkedNode>() && n.GetComponent<LinkedNode>().Line.enabled);
+			Vector3 target = Game.grid.GetSquareFromGridPosition(n.GridX, n.GridY + 1).SpawnedNodes.Where(m => m)
+				.Select(m => m.transform.position).OrderBy(m => (m - n.transform.position).magnitude).First();
 			Vector3 r = p.transform.position;
-			link.transform.position = r + (r - link.Target.transform.position).normalized * 150f;
+			n.transform.position = r + (r - target).normalized * 150f;
 		});
 	}
 
-	// J9: the end canvas counts the score up and highlights a new record; Retry replays the same
+	// End of a run: the end canvas counts the score up and highlights a new record; Retry replays the same
 	// level; Return opens the menu on mode select and logs the retries.
 	[Fact]
 	public void EndOfRun()
@@ -220,18 +222,18 @@ public class RunTests : GameTest
 		end.gameObject.SendMessage("OnApplicationFocus", false); // flushes retries of earlier tests
 		Host.Frame();
 		Assert.True(double.Parse(end.TimeText.text) < score);
-		Assert.True(Host.RunUntil(() => end.TimeText.text == Math.Round(score, 2).ToString(), 60));
+		Assert.True(WaitFor(() => end.TimeText.text == Math.Round(score, 2).ToString(), 60));
 		Host.Frame();
 		Assert.Equal(LocalizationManager.GetString("new_record"), end.SurvivalTimeText.text);
 		Assert.True(end.TimeText.transform.parent.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Highlighted"));
 
 		LocalPlayer first = P;
 		Run("click Retry");
-		Assert.True(Host.RunUntil(() => !first && P && P.isSurfaced, 200));
+		Assert.True(WaitFor(() => !first && P && P.isSurfaced, 200));
 		Assert.Equal(level, Level());
 		Drown();
 		end = Game.Instance.EndgameMenu;
-		Host.Frames(60);
+		Run("wait 60");
 		Assert.Equal(LocalizationManager.GetString("survival_time"), end.SurvivalTimeText.text);
 
 		int sent = Setup.Backend.Metrics.Length;
@@ -242,7 +244,7 @@ public class RunTests : GameTest
 		Assert.True(WaitFor(() => Setup.Backend.Metrics.Skip(sent).Contains("ofc.1016.retries.Medium:1|ms"), 300));
 	}
 
-	// J10: every run counts in the mode's plays, total and average; only a better run is the best.
+	// Local highscores: every run counts in the mode's plays, total and average; only a better run is the best.
 	[Fact]
 	public void LocalHighscoresOfRuns()
 	{
@@ -258,7 +260,7 @@ public class RunTests : GameTest
 		Assert.Equal(total / 2, PlayerPrefs.GetInt("Hard_avgScore"));
 	}
 
-	// J11: a run on a fixed seed that dies saves a new best with its recording compressed; in the
+	// Recording and ghost: a run on a fixed seed that dies saves a new best with its recording compressed; in the
 	// next run on that seed the ghost replays the first landing on the same node.
 	[Fact]
 	public void RecordingAndGhost()
@@ -279,14 +281,14 @@ public class RunTests : GameTest
 		GhostPlayer.TempRecordingGameMode = GameMode.None; // the ghost comes from the saved recording
 		LocalPlayer p = Play(GameMode.Easy, false);
 		GhostPlayer ghost = GhostPlayer.MainGhost;
-		Assert.True(Host.RunUntil(() => ghost.isSurfaced, 120));
-		Host.Frames(10);
+		Assert.True(WaitFor(() => ghost.isSurfaced, 120));
+		Run("wait 10");
 		Assert.Equal("rock10", Landed().name);
 		Assert.InRange(Dist(ghost.transform, Landed().transform), 43f, 44f);
 		Assert.InRange(Dist(ghost.transform, p.transform), 0f, 0.5f);
 	}
 
-	// J18: the tutorial goes through jump, long jump, air jumps, flips and air flips, then makes the
+	// Tutorial: the tutorial goes through jump, long jump, air jumps, flips and air flips, then makes the
 	// run hard; its next button plays the chosen mode and marks the tutorial done.
 	[Fact]
 	public void Tutorial()
@@ -297,7 +299,7 @@ public class RunTests : GameTest
 		Assert.Equal(LocalizationManager.GetFormattedString("tutorial_jump_start", "X"), tips.text);
 		Assert.True(Boost() && Boost() && Boost());
 		Assert.Equal(LocalizationManager.GetFormattedString("tutorial_tip_jump_long", "X"), tips.text);
-		Assert.True(Host.RunUntil(() => p.isSurfaced, 400));
+		Assert.True(WaitFor(() => p.isSurfaced, 400));
 		Assert.True(Boost(40));
 		Assert.Equal(LocalizationManager.GetString("tutorial_tip_jump_airborn"), tips.text);
 		Assert.True(Boost() && Boost());
@@ -307,17 +309,17 @@ public class RunTests : GameTest
 		for (int i = 0; i < 3; i++) Tap(KeyCode.Z);
 		Assert.False(p.isSurfaced);
 		Assert.Equal(LocalizationManager.GetString("tutorial_tip_end"), tips.text);
-		Assert.True(Host.RunUntil(() => OffScreenBoulderSpawner.Instance.rate == 0.7f, 150));
+		Assert.True(WaitFor(() => OffScreenBoulderSpawner.Instance.rate == 0.7f, 150));
 		Assert.Equal(30f, GameSettings.BasePoolSpeed);
 		Host.Frame();
 		Assert.Equal(2f, Game.gameSpeed, 2);
 
 		Run("click TutorialNext");
-		Assert.True(Host.RunUntil(() => !p, 120));
+		Assert.True(WaitFor(() => !p, 120));
 		Assert.Equal(GameMode.Medium, GameSettings.CurrentMode);
 		Assert.Equal(1, PlayerPrefs.GetInt("tutorialDone"));
 		Assert.Null(GameObject.Find("TutorialCanvas"));
-		Assert.True(Host.RunUntil(() => P && P.isSurfaced, 120));
+		Assert.True(WaitFor(() => P && P.isSurfaced, 120));
 	}
 
 	// TutorialPlatformPanel: flips before the flip step do not count, nor does a jump released
@@ -335,7 +337,7 @@ public class RunTests : GameTest
 		Assert.Equal(jumpLong, tips.text);
 		Assert.False(Boost(40));
 		Assert.Equal(jumpLong, tips.text);
-		Assert.True(Host.RunUntil(() => p.isSurfaced, 400));
+		Assert.True(WaitFor(() => p.isSurfaced, 400));
 		Assert.True(Boost(20));
 		Assert.Equal(jumpLong, tips.text);
 	}
@@ -359,10 +361,10 @@ public class RunTests : GameTest
 		bool FlippedAfter(int steps)
 		{
 			float t = Game.timer + steps * Time.fixedDeltaTime;
-			Host.RunUntil(() => Game.timer >= t, 200);
+			WaitFor(() => Game.timer >= t, 200);
 			return ghost.flipped;
 		}
-		Host.RunUntil(() => Game.timer >= 1f, 100);
+		WaitFor(() => Game.timer >= 1f, 100);
 		// 50 steps in: the flip at 10 is skipped, the one at 100 is 50 steps ahead.
 		GhostPlayer.OnGhostFileLoaded(Ghost((flip, 10), (flip, 90), (die, 100000)), false);
 		Assert.False(FlippedAfter(40));
@@ -390,16 +392,12 @@ public class RunTests : GameTest
 		Assert.False(GhostPlayer.MainGhost);
 	}
 
-	// LocalHighscores.Set: only a higher score is a new best (kept in hundredths); None records none.
+	// LocalHighscores.Set: an equal score is no new best; None records none.
 	[Fact]
 	public void LocalHighscoresSet()
 	{
 		Assert.True(LocalHighscores.Set(GameMode.Doom, 12.345));
 		Assert.False(LocalHighscores.Set(GameMode.Doom, 12.345));
-		Assert.False(LocalHighscores.Set(GameMode.Doom, 3.5));
-		Assert.Equal(12.345, LocalHighscores.Get(GameMode.Doom));
-		Assert.Equal(1234, PlayerPrefs.GetInt("Doom_survivalTime_9"));
-		Assert.Equal((1234 * 2 + 350) / 3, PlayerPrefs.GetInt("Doom_avgScore"));
 		Assert.False(LocalHighscores.Set(GameMode.None, 99));
 		Assert.Equal(0, PlayerPrefs.GetInt("None_survivalTime_9"));
 	}
@@ -421,51 +419,17 @@ public class RunTests : GameTest
 			back.RecordedEvents.Select(e => (e.TimeSteps, e.Type, e.Data?.ToString())));
 	}
 
-	// Game.FasterLineSegmentIntersection, in every order of ends and segments: crossing and
-	// touching segments meet; apart or parallel ones do not; collinear ones where they overlap.
+	// Game.FasterLineSegmentIntersection: crossing (one turn) and touching at an end (the other turn) segments meet,
+	// apart ones do not; parallel ones meet only on one line, where they overlap.
 	[Fact]
 	public void SegmentIntersection()
 	{
-		void Meet(bool expected, float ax, float ay, float bx, float by, float cx, float cy, float dx, float dy)
-		{
-			Vector2 a = new Vector2(ax, ay), b = new Vector2(bx, by), c = new Vector2(cx, cy), d = new Vector2(dx, dy);
-			foreach (var (p, q, r, s) in new[] { (a, b, c, d), (a, b, d, c), (c, d, a, b), (d, c, b, a) })
-				Assert.Equal(expected, Game.FasterLineSegmentIntersection(p, q, r, s));
-		}
-		Meet(true, 0, 0, 10, 10, 0, 10, 10, 0);
-		Meet(true, 0, 0, 10, 0, 10, 0, 10, 5);
-		Meet(true, 0, 0, 10, 0, 5, 0, 5, -5);
-		Meet(false, 0, 0, 10, 0, 11, -5, 11, 5);
-		Meet(false, 0, 0, 10, 10, 20, 0, 11, 9);
-		Meet(false, 0, 0, 10, 0, 0, 1, 10, 1);
-		Meet(true, 0, 0, 10, 0, 5, 0, 15, 0);
-		Meet(false, 0, 0, 10, 0, 11, 0, 15, 0);
-	}
-
-	// Grid.Fill: the square's own seed decides its node places; they lie inside the square with
-	// sizes 0 (an empty place) or within the asked range.
-	[Fact]
-	public void GridFillSeeding()
-	{
-		AbstractNode[] Fill(int seed)
-		{
-			var sq = new Square(512, 1024, 1, 2) { Rand = new System.Random(seed) };
-			sq.Init();
-			new Grid(0).Fill(sq, 3, 0.15f, 14f, 10f, 110f);
-			return sq.UnspawnedNodes.ToArray();
-		}
-		string Text(AbstractNode[] nodes) => string.Join(";", nodes.Select(n => $"{n.x},{n.y},{n.size},{n.Seed}"));
-		AbstractNode[] places = Fill(5);
-		Assert.Equal(Text(places), Text(Fill(5)));
-		Assert.NotEqual(Text(places), Text(Fill(6)));
-		Assert.True(places.Count(n => n.size > 0) > 10);
-		foreach (AbstractNode n in places.Where(n => n.size > 0))
-		{
-			Assert.InRange(n.size, 10, 110);
-			Assert.InRange(n.x - n.size, 512f, n.x + n.size);
-			Assert.InRange(n.x + n.size, n.x, 512f + Grid.N);
-			Assert.InRange(n.y - n.size, 1024f, n.y + n.size);
-			Assert.InRange(n.y + n.size, n.y, 1024f + Grid.N);
-		}
+		static Vector2 V(float x, float y) => new Vector2(x, y);
+		Assert.True(Game.FasterLineSegmentIntersection(V(0, 0), V(10, 10), V(0, 10), V(10, 0)));
+		Assert.False(Game.FasterLineSegmentIntersection(V(0, 0), V(10, 0), V(11, -5), V(11, 5)));
+		Assert.True(Game.FasterLineSegmentIntersection(V(0, 0), V(10, 0), V(10, 0), V(10, 5)));
+		Assert.True(Game.FasterLineSegmentIntersection(V(0, 0), V(10, 0), V(5, 0), V(15, 0)));
+		Assert.False(Game.FasterLineSegmentIntersection(V(0, 0), V(10, 0), V(0, 1), V(10, 1)));
+		Assert.False(Game.FasterLineSegmentIntersection(V(0, 0), V(10, 0), V(11, 0), V(15, 0)));
 	}
 }

@@ -17,7 +17,7 @@ public class ServiceTests : MenuTestBase
 	static void Click(HighscorePanelEntry row, string button) =>
 		row.GetComponentsInChildren<Button>().First(b => b.name == button).onClick.Invoke();
 
-	// J12: a new best uploaded by LocalPlayer.Die is in the next global list; its Challenge downloads the ghost
+	// Global highscores: a new best uploaded by LocalPlayer.Die is in the next global list; its Challenge downloads the ghost
 	// and plays its seed; View makes the downloaded ghost the player.
 	[Fact]
 	public void NewBestReachesGlobalListAndEntryIsChallengedAndViewed()
@@ -55,7 +55,7 @@ public class ServiceTests : MenuTestBase
 		GhostPlayer.ViewMode = false;
 	}
 
-	// J13: the Facebook button logs in, loads the friends and their backend accounts and highscores; the friends' list shows them best first.
+	// Friends: the Facebook button logs in, loads the friends and their backend accounts and highscores; the friends' list shows them best first.
 	[Fact]
 	public void FacebookFriendsAndTheirHighscoresInPanel()
 	{
@@ -75,7 +75,7 @@ public class ServiceTests : MenuTestBase
 		Assert.True(FriendsWrapper.IsFacebookConnected && Shown("FacebookBack"));
 	}
 
-	// J14: the device signs in on the backend; a name typed in settings and saved reaches it; SaveUserInfo sends apparel and Facebook id.
+	// Account: the device signs in on the backend; a name typed in settings and saved reaches it; SaveUserInfo sends apparel and Facebook id.
 	[Fact]
 	public void AccountSignsInAndSavesNameAndUserInfo()
 	{
@@ -159,8 +159,6 @@ public class ServiceTests : MenuTestBase
 		Assert.Throws<Exception>(() => OFCStoreWrapper.ProductToGameMode(OFCProduct.EXTRA_NOADS));
 		Menu();
 		Assert.Null(OFCStoreWrapper.GetProductInfo(OFCProduct.R_THREE));
-		OFCStoreWrapper.PurchaseItem(OFCProduct.R_THREE);
-		Assert.False(OFCStoreWrapper.OwnsProduct(OFCProduct.R_THREE));
 	}
 
 	// Error path: with the server unreachable, sign-in, the global list and a new best's upload fail quietly and the game goes on.

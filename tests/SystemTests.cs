@@ -23,7 +23,7 @@ public class SystemTests : GameTest
 
 	static Text Label(string name) => UnityEngine.Object.FindObjectsOfType<Text>().FirstOrDefault(t => t.name == name);
 
-	// J19: menu clicks on the effect pool, which drops sounds when full and reuses sources once clips end;
+	// Audio: menu clicks on the effect pool, which drops sounds when full and reuses sources once clips end;
 	// menu music, main music by intensity, death section, retry on an unlocked intensity; the pool's loop.
 	[Fact]
 	public void Audio_PoolMusicIntensitiesAndPoolLoop()
@@ -74,7 +74,7 @@ public class SystemTests : GameTest
 		Assert.True(Mathf.Abs(start - 40f) < 3f || Mathf.Abs(start - 80f) < 3f, "started at " + start);
 	}
 
-	// J19: ambient bed looped with overlapping copies and random far events; music crossfade in step.
+	// Audio: ambient bed looped with overlapping copies and random far events; music crossfade in step.
 	[Fact]
 	public void Audio_AmbientLoopAndMusicCrossfade()
 	{
@@ -85,10 +85,10 @@ public class SystemTests : GameTest
 		am.RandomEventClips = new[] { Clip("Gust", 10f) };
 		am.randomEventRate = 1f;
 		Source("Source", g.transform);
-		Host.Frames(3);
+		Run("wait 3");
 		Assert.Equal(11, g.GetComponentsInChildren<AudioSource>().Length);
 		Assert.Equal(0.75f, Playing(am, "Bed").volume, 3);
-		Host.Frames(80);
+		Run("wait 80");
 		Assert.Equal(2, g.GetComponentsInChildren<AudioSource>().Count(s => s.isPlaying && s.clip == am.AmbientClip));
 		Assert.True(WaitFor(() => Playing(am, "Gust") != null, 80));
 		Assert.InRange(Playing(am, "Gust").transform.position.magnitude, 649f, 751f);
@@ -99,19 +99,19 @@ public class SystemTests : GameTest
 		m.volume = 0.8f;
 		m.fadeCurve = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
 		m.Play("A");
-		Host.Frames(60);
+		Run("wait 60");
 		m.Play("B", 0.5f);
 		AudioSource a = m.audioSources[0], b = m.audioSources[1];
 		Assert.Equal(a.time, b.time, 3);
-		Host.Frames(15);
+		Run("wait 15");
 		Assert.InRange(b.volume, 0.3f, 0.5f);
-		Host.Frames(30);
+		Run("wait 30");
 		Assert.False(a.isPlaying);
 		Assert.True(b.isPlaying && b.volume > 0.7f);
 		Assert.InRange(b.time, 1.7f, 1.8f);
 	}
 
-	// J20: localized texts on every MainMenu page, the highscore toggle's label and MainScene's end screen.
+	// Localization: localized texts on every MainMenu page, the highscore toggle's label and MainScene's end screen.
 	[Fact]
 	public void Localization_MenuPagesAndEndScreen()
 	{
@@ -143,7 +143,7 @@ public class SystemTests : GameTest
 		Assert.Equal("Retry", Label("RetryLabel").text);
 	}
 
-	// J20 rules: lookup, the missing marker, formatting and a language change.
+	// Localization: lookup, the missing marker, formatting and a language change.
 	[Fact]
 	public void Localization_MissingMarkerFormatAndLanguage()
 	{
@@ -161,7 +161,7 @@ public class SystemTests : GameTest
 		finally { LocalizationManager.ChangeLocalization("english"); }
 	}
 
-	// J21: a metric line from the menu reaches the backend's sink; session time tiers.
+	// Metrics: a metric line from the menu reaches the backend's sink; session time tiers.
 	[Fact]
 	public void Metrics_MenuLinesReachSinkWithTimeTier()
 	{
@@ -188,7 +188,7 @@ public class SystemTests : GameTest
 		Assert.Equal("over30min", After(900f));
 	}
 
-	// J24 rules: the seed chain and tile seeds (negative rows, the cut to 7 digits past 8).
+	// OFCRandom: the seed chain and tile seeds (negative rows, the cut to 7 digits past 8).
 	[Fact]
 	public void OFCRandom_SeedChainAndTileSeeds()
 	{
@@ -205,7 +205,7 @@ public class SystemTests : GameTest
 		Assert.Equal(2997449, r.GetTileSeed(2, -3));
 	}
 
-	// J24: OFCIO's compressed round trip (UTF-16 in standard GZip, Base64), the "null" of a missing recording, the demos.
+	// OFCIO: its compressed round trip (UTF-16 in standard GZip, Base64), the "null" of a missing recording, the demos.
 	[Fact]
 	public void OFCIO_RoundTripMissingAndDemos()
 	{

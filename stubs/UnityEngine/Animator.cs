@@ -14,7 +14,6 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { (floats ??= new Dictionary<string, float>())[name] = value; }
         public float GetFloat(string name) => floats != null && floats.TryGetValue(name, out float v) ? v : 0f;
         public void SetBool(string name, bool value) { (bools ??= new Dictionary<string, bool>())[name] = value; }
-        public bool GetBool(string name) => bools != null && bools.TryGetValue(name, out bool v) && v;
         // No state machine runs here, so a trigger stays set until it is reset.
         public void SetTrigger(string name) { SetBool(name, true); }
         public void ResetTrigger(string name) { SetBool(name, false); }

@@ -35,7 +35,6 @@ namespace UnityEngine
         internal Renderer owner;
 
         public Material() { }
-        public Material(Shader shader) { this.shader = shader; }
         public Material(Material source)
         {
             name = source.name; shader = source.shader; colors = new Dictionary<string, Color>(source.colors);

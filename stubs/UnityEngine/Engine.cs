@@ -172,7 +172,7 @@ namespace UnityEngine
         {
             switch (c.wait)
             {
-                case WaitForFixedUpdate _: case WaitForEndOfFrame _: return false;
+                case WaitForFixedUpdate _: return false;
                 case WaitForSeconds _: return Time.time >= c.until;
                 case AsyncOperation op: return op.isDone;
                 case Coroutine other: return other.done;
@@ -230,7 +230,6 @@ namespace UnityEngine
                 Resume(ReadyAfterUpdate);
                 Phase("LateUpdate");
                 Input.EndFrame();
-                Resume(c => c.wait is WaitForEndOfFrame);
                 foreach (var d in doomed.ToArray())
                     if (d.due <= Time.time) { doomed.Remove(d); Kill(d.obj); }
                 Sweep();
@@ -336,7 +335,6 @@ namespace UnityEngine
         public static void LoadLevel(string name) => LoadLevelAsync(name);
         public static void LoadLevel(int index) => Engine.RequestLoad(index);
         public static AsyncOperation LoadLevelAsync(string name) => Engine.RequestLoad(Host.sceneNames.IndexOf(name));
-        public static AsyncOperation LoadLevelAsync(int index) => Engine.RequestLoad(index);
         public static void ExternalCall(string functionName, params object[] args) =>
             Debug.Log("ExternalCall " + functionName + "(" + string.Join(", ", args) + ")");
     }

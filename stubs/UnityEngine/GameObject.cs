@@ -76,20 +76,14 @@ namespace UnityEngine
             return default;
         }
 
-        // Calls the method on every MonoBehaviour of this object (of it and its children for Broadcast); inactive objects get none.
-        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            Message(new[] { this }, methodName, value, options);
+        // Calls the method on every MonoBehaviour of this object; an inactive object gets none.
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) =>
-            Message(Tree(false).ToArray(), methodName, value, options);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-        static void Message(GameObject[] targets, string methodName, object value, SendMessageOptions options)
+        public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
         {
             bool found = false;
-            foreach (GameObject g in targets)
-                if (g.activeInHierarchy)
-                    foreach (Component c in g.comps.ToArray())
-                        if (c is MonoBehaviour b && !b.destroyed) found |= Engine.Send(b, methodName, value);
+            if (activeInHierarchy)
+                foreach (Component c in comps.ToArray())
+                    if (c is MonoBehaviour b && !b.destroyed) found |= Engine.Send(b, methodName, value);
             if (!found && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
         }
 
@@ -114,8 +108,6 @@ namespace UnityEngine
         public T GetComponentInParent<T>() => go.GetComponentInParent<T>();
         public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.SendMessage(methodName, value, options);
         public void SendMessage(string methodName, SendMessageOptions options) => go.SendMessage(methodName, options);
-        public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => go.BroadcastMessage(methodName, value, options);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => go.BroadcastMessage(methodName, options);
 
         // Unity 4 shortcuts.
         public Rigidbody2D rigidbody2D => GetComponent<Rigidbody2D>();
@@ -133,7 +125,6 @@ namespace UnityEngine
             get => enabledSelf;
             set { if (enabledSelf == value) return; enabledSelf = value; if (this is MonoBehaviour && go != null) Engine.Refresh(go); }
         }
-        public bool isActiveAndEnabled => enabledSelf && go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -159,11 +150,9 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
     public sealed class WaitForFixedUpdate : YieldInstruction { }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone { get; internal set; }
-        public float progress => isDone ? 1f : 0f;
     }
 
     // A running coroutine: a stack of iterators (nested ones on top) and what it waits for.

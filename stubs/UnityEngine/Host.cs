@@ -29,16 +29,6 @@ namespace UnityEngine
         public static void Build(Action build) => Engine.Build(build);
 
         public static void Frame() => Engine.Frame();
-        public static void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
-        public static bool RunUntil(Func<bool> cond, int maxFrames)
-        {
-            for (int i = 0; i < maxFrames; i++)
-            {
-                if (cond()) return true;
-                Frame();
-            }
-            return cond();
-        }
 
         public static void Press(KeyCode k) => Input.HostPress(k);
         public static void Release(KeyCode k) => Input.HostRelease(k);

@@ -101,7 +101,6 @@ namespace UnityEngine
         {
             if (obj) Engine.doomed.Add((obj, Time.time + t));
         }
-        public static void DestroyImmediate(Object obj) => Engine.Kill(obj);
 
         public static void DontDestroyOnLoad(Object target)
         {

@@ -5,7 +5,6 @@ using System.Linq;
 namespace UnityEngine
 {
     public enum RigidbodyInterpolation2D { None, Interpolate, Extrapolate }
-    public enum ForceMode2D { Force, Impulse }
 
     public class Rigidbody2D : Component
     {
@@ -43,16 +42,8 @@ namespace UnityEngine
         // Applied at the next physics step, as Unity does.
         public void MovePosition(Vector2 p) => moveTo = p;
         public void MoveRotation(float angle) => turnTo = angle;
-        public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force)
-        {
-            if (mode == ForceMode2D.Impulse) velocity += f / mass;
-            else force += f;
-        }
-        public void AddTorque(float t, ForceMode2D mode = ForceMode2D.Force)
-        {
-            if (mode == ForceMode2D.Impulse) angularVelocity += t / mass * Mathf.Rad2Deg;
-            else torque += t;
-        }
+        public void AddForce(Vector2 f) => force += f;
+        public void AddTorque(float t) => torque += t;
 
         internal void Step(float dt)
         {
@@ -96,7 +87,6 @@ namespace UnityEngine
     public abstract class Collider2D : Behaviour
     {
         public bool isTrigger;
-        public Vector2 offset;
         // World shape, refreshed by Shape(): centre, circle radius or box half size and axes, bounding box.
         internal Vector2 center, half, ax, ay, min, max;
         internal float wr;
@@ -110,7 +100,7 @@ namespace UnityEngine
         internal void Box(Vector2 size)
         {
             Vector3 s = transform.lossyScale;
-            center = transform.TransformPoint(offset);
+            center = transform.position;
             ax = transform.right;
             ay = transform.up;
             half = new Vector2(Mathf.Abs(size.x * s.x), Mathf.Abs(size.y * s.y)) * 0.5f;
@@ -122,7 +112,7 @@ namespace UnityEngine
         internal void Circle(float r)
         {
             Vector3 s = transform.lossyScale;
-            center = transform.TransformPoint(offset);
+            center = transform.position;
             wr = r * Mathf.Max(Mathf.Abs(s.x), Mathf.Abs(s.y));
             min = center - Vector2.one * wr;
             max = center + Vector2.one * wr;
@@ -174,7 +164,6 @@ namespace UnityEngine
     public struct ContactPoint2D
     {
         public Vector2 point, normal;
-        public Collider2D collider, otherCollider;
     }
 
     public struct ContactPoint
@@ -189,7 +178,6 @@ namespace UnityEngine
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider.gameObject;
         public Transform transform => gameObject.transform;
         public ContactPoint2D[] contacts { get; internal set; }
-        public Vector2 relativeVelocity { get; internal set; }
     }
 
     public static class Physics2D
@@ -238,11 +226,10 @@ namespace UnityEngine
             {
                 Vector2 point = other.Closest(self.center), normal = self.center - point;
                 if (normal.sqrMagnitude < 1e-10f) normal = self.center - other.center;
-                Vector2 v = body != null ? body.velocity : Vector2.zero, ov = otherBody != null ? otherBody.velocity : Vector2.zero;
                 arg = new Collision2D
                 {
-                    collider = other, rigidbody = otherBody, relativeVelocity = ov - v,
-                    contacts = new[] { new ContactPoint2D { point = point, normal = normal.normalized, collider = other, otherCollider = self } }
+                    collider = other, rigidbody = otherBody,
+                    contacts = new[] { new ContactPoint2D { point = point, normal = normal.normalized } }
                 };
             }
             string message = trigger ? "OnTriggerEnter2D" : "OnCollisionEnter2D";

@@ -1,11 +1,10 @@
 // Plain stand-in for the Unity engine: Transform (hierarchy, local and world placement) and RectTransform.
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         Vector3 lp, ls = Vector3.one;
         Quaternion lr = Quaternion.identity;
@@ -45,7 +44,6 @@ namespace UnityEngine
                 if ((t = t.kids.FirstOrDefault(k => k.name == part)) == null) return null;
             return t;
         }
-        public IEnumerator GetEnumerator() => kids.ToList().GetEnumerator();
 
         public void SetParent(Transform p, bool worldPositionStays = true)
         {
@@ -107,7 +105,6 @@ namespace UnityEngine
     // Anchors are not modelled: the anchored position is the local position.
     public class RectTransform : Transform
     {
-        public Vector2 sizeDelta;
         public Vector2 anchoredPosition
         {
             get => localPosition;
