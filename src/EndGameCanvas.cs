@@ -66,6 +66,7 @@ public class EndGameCanvas : MonoBehaviour
         {
             return;
         }
+        isInteracted = true;
         retries++;
         GetComponent<Animator>().SetTrigger("out");
         Game.FadeOutAndLoad(Application.loadedLevelName);
@@ -77,6 +78,7 @@ public class EndGameCanvas : MonoBehaviour
         {
             return;
         }
+        isInteracted = true;
         LogRetries();
         GetComponent<Animator>().SetTrigger("out");
         Game.FadeOutAndLoad("MainMenu");

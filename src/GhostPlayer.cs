@@ -1,3 +1,4 @@
+using System.Collections;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Thinksquirrel.Utilities;
@@ -37,7 +38,7 @@ public class GhostPlayer : BasePlayer
         string ghostFile;
         // A shared recording is used only if it was made in the current mode and on the current
         // seed; otherwise the locally saved recording for this mode is loaded.
-        if (TempRecordingGameMode == GameSettings.CurrentMode && TempRecording != string.Empty)
+        if (TempRecordingGameMode == GameSettings.CurrentMode && !string.IsNullOrEmpty(TempRecording))
         {
             ghostFile = TempRecording;
             JObject obj = JObject.Parse(ghostFile);
@@ -66,6 +67,7 @@ public class GhostPlayer : BasePlayer
         // land on the wrong nodes.
         if (ghostObj.Value<int>("seed") != Game.Seed)
         {
+            gameObject.SetActive(false);
             Destroy(gameObject);
             return;
         }
@@ -123,6 +125,20 @@ public class GhostPlayer : BasePlayer
         }
 
         base.Land(n, normalizedParam, acceleration, landLerp, landValue, up, debugObject);
+    }
+
+    public override void Die(string deathString)
+    {
+        // A viewed run has no end screen: after a short pause, so its end is seen, back to the menu.
+        if (ViewMode && !isDead)
+            Game.Instance.StartCoroutine(ReturnToMenuAfterView());
+        base.Die(deathString);
+    }
+
+    private static IEnumerator ReturnToMenuAfterView()
+    {
+        yield return new WaitForSeconds(2f);
+        Game.FadeOutAndLoad("MainMenu");
     }
 
     public override void Jump(Vector2 jumpAngle)

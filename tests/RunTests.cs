@@ -211,7 +211,7 @@ public class RunTests : GameTest
 	}
 
 	// End of a run: the end canvas counts the score up and highlights a new record; Retry replays the same
-	// level; Return opens the menu on mode select and logs the retries.
+	// level, counted once however often it is clicked; Return opens the menu on mode select and logs the retries.
 	[Fact]
 	public void EndOfRun()
 	{
@@ -228,7 +228,7 @@ public class RunTests : GameTest
 		Assert.True(end.TimeText.transform.parent.GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).IsName("Highlighted"));
 
 		LocalPlayer first = P;
-		Run("click Retry");
+		Run("click Retry", "click Retry");
 		Assert.True(WaitFor(() => !first && P && P.isSurfaced, 200));
 		Assert.Equal(level, Level());
 		Drown();
@@ -376,20 +376,41 @@ public class RunTests : GameTest
 		Assert.False(FlippedAfter(20));
 	}
 
-	// A mode without a saved recording reads "null" and its ghost is switched off; a recording of
-	// another seed removes the ghost.
+	// A mode without a saved recording reads "null" and its ghost is switched off, also for a
+	// challenge whose ghost download has not arrived; a recording of another seed removes the
+	// ghost; neither logs an exception.
 	[Fact]
 	public void GhostWithoutRecording()
 	{
 		Assert.Equal("null", OFCIO.GetLocalRecording("Hard"));
-		GhostPlayer.MainGhost = null;
-		Play(GameMode.Hard);
-		Assert.True(GhostPlayer.MainGhost && !GhostPlayer.MainGhost.gameObject.activeSelf);
-		OFCIO.SaveRecording("Hard", Ghost().Replace(Seed.ToString(), (Seed + 1).ToString()));
-		GhostPlayer.MainGhost = null;
-		Play(GameMode.Hard);
-		Assert.NotNull((object)GhostPlayer.MainGhost);
-		Assert.False(GhostPlayer.MainGhost);
+		string log = Log(() =>
+		{
+			GhostPlayer.MainGhost = null;
+			(GhostPlayer.TempRecordingGameMode, GhostPlayer.TempRecording) = (GameMode.Hard, null);
+			Play(GameMode.Hard);
+			Assert.True(GhostPlayer.MainGhost && !GhostPlayer.MainGhost.gameObject.activeSelf);
+			OFCIO.SaveRecording("Hard", Ghost().Replace(Seed.ToString(), (Seed + 1).ToString()));
+			GhostPlayer.MainGhost = null;
+			Play(GameMode.Hard);
+			Assert.NotNull((object)GhostPlayer.MainGhost);
+			Assert.False(GhostPlayer.MainGhost);
+		});
+		Assert.DoesNotContain("Exception", log);
+	}
+
+	// A viewed run has no end screen: a while after the viewed runner dies, the menu comes back.
+	[Fact]
+	public void ViewEndsInMenu()
+	{
+		GhostPlayer.ViewMode = true;
+		(GhostPlayer.TempRecordingGameMode, GhostPlayer.TempRecording) = (GameMode.Easy, Ghost((Recording.EventType.Flip, 10), (Recording.EventType.Die, 50)));
+		GameSettings.SetMode(GameMode.Easy);
+		Game.Seed = Seed;
+		Load("MainScene");
+		Assert.True(WaitFor(() => Game.player is GhostPlayer && Game.player.isDead, 200));
+		Run("wait 30");
+		Assert.Equal("MainScene", Application.loadedLevelName);
+		Assert.True(WaitFor(() => Application.loadedLevelName == "MainMenu", 400));
 	}
 
 	// LocalHighscores.Set: an equal score is no new best; None records none.
