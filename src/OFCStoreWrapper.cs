@@ -64,6 +64,7 @@ public class OFCStoreWrapper{
 	}
 
     public static void RestorePurchases() {
+        OnProductPurchased = null;
         IAP.restoreCompletedTransactions(RestorePurchase);
 	}
 

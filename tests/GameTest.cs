@@ -7,12 +7,14 @@ using Xunit;
 // The engine stand-in and the game keep static state, so tests run one at a time.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// Each test starts from a fresh engine (no objects, PlayerPrefs empty) with the host's setup done.
+// Each test starts from a fresh engine (no objects, PlayerPrefs empty), nothing paid at the billing
+// stand-in, and the host's setup done.
 public abstract class GameTest
 {
 	protected GameTest()
 	{
 		Host.Reset();
+		IAP.ResetForTest();
 		Setup.Init();
 	}
 

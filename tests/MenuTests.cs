@@ -53,7 +53,8 @@ public class MenuTests : MenuTestBase
 		Run("wait 10");
 		Assert.Equal("MainMenu", Application.loadedLevelName);
 		Assert.True(Counted("flow.firstLaunch", first + 1));
-		PlayerPrefs.SetInt("EXTRA_NOADS_purchased", 1);
+		IAP.ApproveNextPurchaseForTest();
+		OFCStoreWrapper.PurchaseItem(OFCProduct.EXTRA_NOADS);
 		log = Log(() => Load("Splash"));
 		Assert.DoesNotContain("cache interstitial", log);
 		Assert.True(Counted("startedGame", later + 1));
@@ -198,6 +199,30 @@ public class MenuTests : MenuTestBase
 		Run("click RestorePurchases");
 		Assert.True(OFCStoreWrapper.OwnsGameMode(GameMode.Doom));
 		(Settings.Volume, Settings.MusicVolume, Settings.TargetFrameRate, Settings.TimerEnabled, Settings.UseLights) = (1f, 1f, 60, true, true);
+	}
+
+	// Restore purchases gives back every paid product and is nobody's purchase: a refused ad removal
+	// before it stays unowned, and a refused mode purchase before it does not stop the restore.
+	[Fact]
+	public void RestoreGivesBackPaidProductsOnly()
+	{
+		PlayerPrefs.SetInt("tutorialDone", 1);
+		Menu("Apparel");
+		IAP.ApproveNextPurchaseForTest();
+		Run("click SuitRight", "click BuySuit", "click Back", "wait 40", "click Start", "wait 40", "click RemoveAds");
+		Run("click Back", "wait 40", "click Settings", "wait 40", "click RestorePurchases");
+		Assert.Equal((true, false), (OFCStoreWrapper.OwnsProduct(OFCProduct.S_ONE), OFCStoreWrapper.OwnsProduct(OFCProduct.EXTRA_NOADS)));
+
+		Run("click Back", "wait 40", "click Start", "wait 40");
+		IAP.ApproveNextPurchaseForTest();
+		Run("click RemoveAds", "click ScrollLeft", "wait 30", "click ScrollLeft", "wait 30", "click ScrollLeft", "wait 30");
+		Assert.Equal("Nightmare", Text("ModeName"));
+		IAP.ApproveNextPurchaseForTest();
+		Run("click Purchase", "click ScrollLeft", "wait 30", "click Purchase");
+		OFCProduct[] paid = { OFCProduct.S_ONE, OFCProduct.EXTRA_NOADS, OFCProduct.GM_NIGHTMARE };
+		foreach (OFCProduct p in paid) PlayerPrefs.DeleteKey(p + "_purchased");
+		Run("click Back", "wait 40", "click Settings", "wait 40", "click RestorePurchases");
+		Assert.All(paid, p => Assert.True(OFCStoreWrapper.OwnsProduct(p), p.ToString()));
 	}
 
 	// Apparel: suits and rockets browse with wrap; an unowned suit is not saved and its purchase is refused; once paid it saves.

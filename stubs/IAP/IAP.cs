@@ -26,6 +26,13 @@ public static class IAP
 		approveNext = true;
 	}
 
+	// Between tests: nothing paid, nothing approved.
+	public static void ResetForTest()
+	{
+		bought.Clear();
+		approveNext = false;
+	}
+
 	public static void init(string androidPublicKey)
 	{
 	}
@@ -48,6 +55,7 @@ public static class IAP
 	// Calls back once for each product this store account has paid for.
 	public static void restoreCompletedTransactions(Action<string> completionHandler)
 	{
+		Debug.Log("IAP: restore returned " + bought.Count + " purchases");
 		foreach (string id in bought.ToList())
 			completionHandler(id);
 	}
