@@ -128,7 +128,7 @@ public static class Prefabs
 
         // The Nodes pool: the first scalable rock, round rocks of fixed sizes, a rare one, a
         // linked one, two spline ledges and a unique node.
-        var nodes = new List<Transform> { Rock("rockScalable", 1f).transform };
+        var nodes = new List<Transform> { Rock("rockScalable", 10f).transform };
         Node scalable = nodes[0].GetComponent<Node>();
         scalable.scalable = true;
         scalable.minScalableSize = 10f;
@@ -182,6 +182,9 @@ public static class Prefabs
         return body;
     }
 
+    // A blank placeholder for the rock meshes (missing art): a few vertices for the jitter to move.
+    static readonly Mesh RockMesh = new Mesh { name = "Rock", vertices = new[] { Vector3.right, Vector3.up, Vector3.left, Vector3.down, Vector3.back } };
+
     // A node: kinematic body, a mesh (with the jitter a laser's explosion uses) as its Renderer.
     static Node NodeBase(GameObject g, float size)
     {
@@ -189,6 +192,7 @@ public static class Prefabs
         var n = g.AddComponent<Node>();
         n.Size = size;
         n.Renderer = Make.Mesh<MeshRenderer>("Mesh", g.transform);
+        n.Renderer.GetComponent<MeshFilter>().sharedMesh = RockMesh;
         n.Renderer.gameObject.AddComponent<VertexJitter>();
         return n;
     }

@@ -116,7 +116,7 @@ public class RunTests : GameTest
 		Assert.True(p.isSurfaced && !p.isDead);
 	}
 
-	// The level: one seed places the same nodes (prefab, place, size), another seed others; the unique node
+	// The level: one seed fills its places with the same nodes (prefab, place, size), another seed others; the unique node
 	// stands in the square its library place names; every node place has its bound circle; danger
 	// areas and laser enemies come only in the modes that have them.
 	[Fact]
@@ -131,7 +131,11 @@ public class RunTests : GameTest
 		Transform[] Extras() => Game.grid.SqrGrid.SelectMany(s => s.SpawnedTransforms).ToArray();
 
 		string level = Build(GameMode.Easy, Seed);
-		Assert.True(Nodes().Length > 50);
+		// Most places hold a node, many of them the scalable rock scaled to its place.
+		int nodePlaces = Game.grid.SqrGrid.Sum(s => s.UnspawnedNodes.Count(n => n.size >= GameSettings.NodeMinSize));
+		Assert.True(Nodes().Length > nodePlaces * 0.9, Nodes().Length + " nodes for " + nodePlaces + " places");
+		Assert.True(Nodes().Count(n => n.scalable) > nodePlaces / 2);
+		Assert.All(Nodes().Where(n => n.scalable), n => Assert.InRange(n.transform.localScale.x, 9.9f, 108.9f));
 		Vector2 place = GameSettings.UniqueNodeLibrary[UniqueNodeID.Sidehouse];
 		Node unique = Assert.Single(Nodes(), n => n.isUnique);
 		Assert.Contains(unique, Game.grid.GetSquareFromGridPosition((int)place.x, (int)place.y + 1).SpawnedNodes);
@@ -195,9 +199,13 @@ public class RunTests : GameTest
 		Dies(DeathAchievements.Explosion, "death_explosion", p =>
 		{
 			Run("wait 3");
-			Nodes().First(n => n.spline).transform.position = new Vector3(0f, 10f, 0f);
+			Node ledge = Nodes().First(n => n.spline);
+			ledge.transform.position = new Vector3(0f, 10f, 0f);
 			Assert.True(WaitFor(() => p.isSurfaced, 60));
+			Mesh mesh = ledge.GetComponentInChildren<VertexJitter>().mesh;
 			Lasers().RandomLaserEvent();
+			// The explosion throws the mesh's vertices about (the jitter alone moves them by 0.005).
+			Assert.True(WaitFor(() => mesh.vertices.Any(v => Mathf.Abs(v.magnitude - 1f) > 0.5f), 30));
 		}, land: false);
 		// A linked node (its link on, to the nearest node of the square above) moved so that its link runs through the runner.
 		Dies(DeathAchievements.Electricity, "death_electricity", p =>
