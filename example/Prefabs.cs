@@ -72,7 +72,7 @@ static class Make
 // The prefabs (assets) the scenes and Resources.Load use, made once.
 public static class Prefabs
 {
-    public static GameObject Chartboost, DeathPiece, Boulder, LaserLine;
+    public static GameObject Chartboost, DeathPiece, Boulder, LaserLine, Beam;
     public static Transform BoundCircle, TimeCapsule, LaserEnemy;
     public static Transform[] DangerAreas, Nodes;
     public static Texture2D BaseShading = new Texture2D { name = "BasePlayerShading" };
@@ -172,6 +172,10 @@ public static class Prefabs
         Body(LaserEnemy.gameObject);
         LaserEnemy.gameObject.AddComponent<Rotate>();
         LaserEnemy.gameObject.AddComponent<LineRenderer>();
+
+        // The line that Imagefill bursts (Examples).
+        Beam = Host.NewPrefab("Beam");
+        Beam.AddComponent<LineRenderer>();
     }
 
     static Rigidbody2D Body(GameObject g)

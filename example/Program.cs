@@ -113,7 +113,8 @@ public static class Commands
             case "click":
                 return Click(w.Length > 1 ? w[1] : "", w.Length > 2 && int.TryParse(w[2], out int nth) ? nth : 1);
             case "set":
-                return w.Length < 3 ? "usage: set NAME VALUE" : Set(w[1], arg.Substring(w[1].Length).Trim());
+                // A name alone sets an empty text.
+                return w.Length < 2 ? "usage: set NAME [VALUE]" : Set(w[1], arg.Substring(w[1].Length).Trim());
             case "screen":
                 return Screen();
             case "quit":
@@ -171,19 +172,25 @@ public static class Commands
         if (p != null && Application.loadedLevelName == "MainScene")
             s.Append(string.Format(CultureInfo.InvariantCulture, "\n  player: {0}, timer {1:0.00}, position ({2:0.0}, {3:0.0}), {4}",
                 p.isDead ? "dead" : "alive", Game.timer + Game.BonusTime, p.transform.position.x, p.transform.position.y, p.isSurfaced ? "surfaced" : "in the air"));
+        if (Application.loadedLevelName == "Examples")
+            foreach (Transform t in Scenes.Moving)
+                s.Append(string.Format(CultureInfo.InvariantCulture, "\n  {0}: ({1:0.00}, {2:0.00}, {3:0.00})", t.name, t.position.x, t.position.y, t.position.z));
+        foreach (AudioSource a in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying))
+            s.Append(string.Format(CultureInfo.InvariantCulture, "\n  audio: {0} {1:0.00}", a.clip.name, a.volume));
         return s.ToString();
     }
 }
 
 public static class Program
 {
-    // Standard output carries the commands' answers; the engine's log goes to standard error.
-    public static void Main()
+    // Standard output carries the commands' answers; the engine's log and the metric lines go to
+    // standard error. The first argument names the scene to start in (Splash when none).
+    public static void Main(string[] args)
     {
         System.IO.TextWriter answers = Console.Out;
         Console.SetOut(Console.Error);
         Setup.Init("example.prefs");
-        Application.LoadLevel("Splash");
+        Application.LoadLevel(args.Length > 0 ? args[0] : "Splash");
         bool echo = Console.IsInputRedirected;
         for (string line; (line = Console.ReadLine()) != null;)
         {
@@ -192,6 +199,18 @@ public static class Program
             if (output != "") answers.WriteLine(output);
             if (line.Trim() == "quit") break;
         }
+        // The metric lines sent on quit leave from the thread pool: wait (a second at most) until
+        // the pool has run them and the sink has read them.
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        while (clock.ElapsedMilliseconds < 1000 && (PoolBusy() || Setup.Backend.Receiving))
+            System.Threading.Thread.Sleep(5);
         Setup.Backend.Stop();
+    }
+
+    static bool PoolBusy()
+    {
+        System.Threading.ThreadPool.GetAvailableThreads(out int free, out _);
+        System.Threading.ThreadPool.GetMaxThreads(out int max, out _);
+        return System.Threading.ThreadPool.PendingWorkItemCount > 0 || free < max;
     }
 }

@@ -5,16 +5,19 @@ using static Example.Make;
 
 namespace Example;
 
-// The three scenes as Unity would load them: objects with the fields the scripts read.
+// The scenes as Unity would load them: objects with the fields the scripts read.
 public static class Scenes
 {
     public static readonly Vector3 StartPosition = new Vector3(0f, 40f, 0f);
+    // What the examples in the Examples scene move, for the screen.
+    public static Transform[] Moving;
 
     public static void Register()
     {
         Host.RegisterScene("Splash", Splash);
         Host.RegisterScene("MainMenu", MainMenu);
         Host.RegisterScene("MainScene", MainScene);
+        Host.RegisterScene("Examples", Examples);
     }
 
     // Slow in, slow out from 0 to 1.
@@ -50,8 +53,9 @@ public static class Scenes
         m.BasePlayerShading = Prefabs.BaseShading;
         Transform canvas = Ui("Canvas").transform;
         canvas.gameObject.AddComponent<Canvas>();
-        UnityEngine.Events.UnityAction Open(MenuState s) => () => { sound.Click(); m.ChangeStateDelayed((int)s); };
-        UnityEngine.Events.UnityAction back = () => { sound.Back(); m.ChangeStateDelayed((int)MenuState.Intro); };
+        // As a button's event list: the click sound, a short delay, then the page change.
+        UnityEngine.Events.UnityAction Open(MenuState s) => () => { sound.Click(); m.SetChangeDelay(0.1f); m.ChangeStateDelayed((int)s); };
+        UnityEngine.Events.UnityAction back = () => { sound.Back(); m.SetChangeDelay(0.1f); m.ChangeStateDelayed((int)MenuState.Intro); };
 
         // Pages start hidden; MenuStateMachine.Start shows the first one. Each but Intro has Back.
         GameObject Page(string name)
@@ -87,7 +91,9 @@ public static class Scenes
     {
         var cube = page.AddComponent<ModeSelectCube>();
         cube.canvas = page.AddComponent<Canvas>();
-        GameObject box = Go("Cube", page.transform);
+        GameObject holder = Go("CubeHolder", page.transform);
+        holder.AddComponent<Wobbler>().wobbleCurve = Ease();
+        GameObject box = Go("Cube", holder.transform);
         box.AddComponent<MeshFilter>().mesh = new Mesh { name = "Cube", vertices = new[] { -Vector3.one, Vector3.one, Vector3.up, Vector3.right } };
         box.AddComponent<Wobble>().curve = Ease();
         cube.CubeTransform = box.transform;
@@ -379,5 +385,64 @@ public static class Scenes
             root.AddComponent<Playback>().Ghost = ghost;
             ghost.TurnOffUnlessViewMode = new Object[] { audio, p.playerAngleHandler.lineRenderer };
         }
+    }
+
+    // The spline library's example scripts on straight splines, and the line burst (Space, as
+    // Unity's Jump, reloads the scene).
+    static void Examples()
+    {
+        T Add<T>(string name) where T : Component => Go(name).AddComponent<T>();
+        // Three nodes, from start by step, with custom values 0, 1, 2.
+        Spline Line(string name, Vector3 start, Vector3 step)
+        {
+            Spline s = Add<Spline>(name);
+            for (int i = 0; i < 3; i++)
+            {
+                SplineNode n = Go("SplineNode", s.transform).AddComponent<SplineNode>();
+                n.transform.position = start + step * i;
+                n.customValue = i;
+            }
+            return s;
+        }
+
+        Spline line = Line("Line", Vector3.zero, new Vector3(10f, 0f, 0f));
+        var anim = Add<SplineAnimator>("Animator");
+        anim.spline = line;
+        anim.wrapMode = WrapMode.Loop;
+        anim.offSet = 0.25f;
+        var follow = Add<SplineAnimatorClosestPoint>("Follower");
+        follow.spline = line;
+        follow.target = At("Target", null, 7f, 5f);
+        follow.offset = 0.1f;
+        var colored = Add<SplineAnimatorCustomValue>("Colored");
+        colored.spline = line;
+        colored.speed = 0.25f;
+        colored.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material();
+        var car = Add<CarAnimator>("Car");
+        car.spline = line;
+        car.speed = 0.25f;
+        var body = Add<Rigidbody>("Body");
+        body.position = new Vector3(10f, 5f, 0f);
+        body.mass = 2f;
+        body.gameObject.AddComponent<SplineGravitySimulator>().spline = line;
+
+        var creator = Add<NodeCreator>("Creator");
+        creator.spline = Line("Path", Vector3.zero, new Vector3(0f, 0f, 5f));
+        creator.splineMesh = Add<MeshFilter>("PathMesh").gameObject.AddComponent<SplineMesh>();
+        creator.splineMesh.segmentCount = 6;
+        var walker = Add<BranchingSplineDemo>("Walker");
+        walker.bSpline = Add<BranchingSpline>("Branches");
+        walker.bSpline.splines.Add(Line("A", Vector3.zero, new Vector3(10f, 0f, 0f)));
+        walker.bSpline.splines.Add(Line("B", new Vector3(20f, 0f, 0f), new Vector3(0f, 10f, 0f)));
+        var sine = Add<SplineSineScaleModifier>("Sine");
+        sine.gameObject.AddComponent<AlterSineMeshModifier>().meshModifier = sine;
+        var twist = Add<SplineTwistModifier>("Twist");
+        twist.gameObject.AddComponent<AlterTwistMeshModifier>().meshModifier = twist;
+        var vectors = Add<VectorArrayInterpolation>("Vectors");
+        vectors.vectorData = new[] { Vector3.zero, Vector3.right, Vector3.right * 2f, Vector3.right * 3f, Vector3.right * 4f };
+        vectors.animatedObject = Go("Animated").transform;
+
+        Add<Imagefill>("Imagefill").LineRenderer = Prefabs.Beam;
+        Moving = new[] { anim.transform, follow.transform, colored.transform, car.transform, body.transform, creator.transform, walker.transform, vectors.animatedObject };
     }
 }

@@ -5,45 +5,30 @@ using Xunit;
 
 public class EffectTests : GameTest
 {
-	static readonly AnimationCurve Linear = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
-
-	static T Add<T>(string name, Vector3 position = default) where T : Component
-	{
-		var g = new GameObject(name);
-		g.transform.position = position;
-		return typeof(T) == typeof(Transform) ? g.GetComponent<T>() : g.AddComponent<T>();
-	}
-
-	// A straight spline of three nodes, from start by step, with custom values 0, 1, 2.
-	static Spline Line(string name, Vector3 start, Vector3 step)
-	{
-		Spline s = Add<Spline>(name);
-		for (int i = 0; i < 3; i++)
-		{
-			SplineNode n = Add<SplineNode>("SplineNode", start + step * i);
-			n.transform.parent = s.transform;
-			n.customValue = i;
-		}
-		return s;
-	}
+	static T Add<T>(string name) where T : Component => new GameObject(name).AddComponent<T>();
 
 	static void Near(Vector3 expected, Vector3 actual, float tolerance = 0.01f) =>
 		Assert.True((expected - actual).magnitude < tolerance, "expected " + expected + ", got " + actual);
 
-	// Effects in the scenes: a key presses its button (OnButton), the mode cube wobbles, the graphics follow the runner.
+	// Effects in the scenes: a key presses its button (OnButton), the mode cube wobbles and its holder swings, the graphics follow the runner.
 	[Fact]
 	public void Effects_InMenuAndRun()
 	{
 		MenuStateMachine.StartFromModeSelect = false;
 		Load("MainMenu");
-		Run("wait 20", "press Return", "wait 1", "release Return", "wait 10");
-		Assert.NotNull(GameObject.Find("ModeSelectPage"));
+		Run("wait 20", "press Return", "wait 1", "release Return");
+		Assert.True(WaitFor(() => GameObject.Find("ModeSelectPage") != null, 10));
+		Run("wait 3");
 		Mesh cube = GameObject.Find("Cube").GetComponent<MeshFilter>().mesh;
 		Vector3[] before = cube.vertices;
 		Run("wait 5");
 		Assert.Equal(-Vector3.one, cube.vertices[0]);
 		Assert.Contains(Enumerable.Range(1, 3), i => before[i] != cube.vertices[i]);
 		Assert.All(cube.vertices.Skip(1).Zip(new[] { Vector3.one, Vector3.up, Vector3.right }), p => Near(p.Second, p.First, 0.0011f));
+		var wobbler = GameObject.Find("CubeHolder").GetComponent<Wobbler>();
+		float t = 0.5f + 8f / 60f; // the wobbler's clock starts at 0.5 when its page shows
+		Near(new Vector3(0f, 1f - 2f * wobbler.wobbleCurve.Evaluate(Mathf.PingPong(t * 0.2f, 1f)), 0f), wobbler.transform.localPosition, 0.02f);
+		Assert.InRange(Mathf.Repeat(wobbler.transform.eulerAngles.z + 180f, 360f) - 180f + 10f - 20f * wobbler.wobbleCurve.Evaluate(Mathf.PingPong(t * 0.3f, 1f)), -0.3f, 0.3f);
 		Run("wait 20", "press Escape", "wait 1", "release Escape", "wait 10");
 		Assert.NotNull(GameObject.Find("IntroPage"));
 
@@ -57,7 +42,7 @@ public class EffectTests : GameTest
 		Assert.Equal(2f, graphics.localPosition.x, 2);
 	}
 
-	// Effects on built objects: vertex jitter and its explosion, wobbler, beam fill, rotation, seeded start rotations.
+	// Effects on built objects: vertex jitter and its explosion, rotation, seeded start rotations; the Examples scene's beam fill, which Space reloads.
 	[Fact]
 	public void Effects_OnObjects()
 	{
@@ -74,24 +59,11 @@ public class EffectTests : GameTest
 		jitter.Explosion();
 		Assert.True(WaitFor(() => mesh.vertices.Any(v => Mathf.Abs(v.magnitude - 1f) > 0.5f), 30));
 
-		var wobbler = Add<Wobbler>("Wobbler", new Vector3(5f, 0f, 0f));
-		wobbler.wobbleCurve = Linear;
-		var beam = Host.NewPrefab("Beam");
-		beam.AddComponent<LineRenderer>();
-		var fill = Add<Imagefill>("Fill");
-		fill.LineRenderer = beam;
 		var spinner = Add<Rotate>("Spinner");
 		spinner.zSpeed = 90f;
 		var laser = ((Transform)Object.Instantiate(Prefabs.LaserEnemy)).GetComponent<Rotate>();
 		laser.zSpeed = 90f;
 		Run("wait 60");
-		float t = 0.5f + 1f; // the wobbler's clock starts at 0.5
-		Near(new Vector3(5f, 1f - 2f * Mathf.PingPong(t * 0.2f, 1f), 0f), wobbler.transform.localPosition, 0.02f);
-		Assert.InRange(Mathf.Repeat(wobbler.transform.eulerAngles.z + 180f, 360f) - 180f + 10f - 20f * Mathf.PingPong(t * 0.3f, 1f), -0.3f, 0.3f);
-		LineRenderer[] beams = Object.FindObjectsOfType<LineRenderer>().Where(l => l.name.StartsWith("Beam")).ToArray();
-		Assert.Equal(120, beams.Length);
-		Assert.InRange(beams[0].startWidth, 0.05f, 0.055f);
-		Assert.InRange(beams[119].startWidth, 0f, 0.01f);
 		Assert.Equal(90f, spinner.transform.eulerAngles.z, 1);
 		Assert.InRange(laser.rigidbody2D.rotation, 88f, 90.1f);
 
@@ -103,32 +75,29 @@ public class EffectTests : GameTest
 		ledge.GetComponent<StartWithRotationOffset>().Randomize(new System.Random(7));
 		Run("wait 2");
 		Assert.Equal(10f - 25f + 50f * (float)new System.Random(7).NextDouble(), ledge.rigidbody2D.rotation, 2);
+
+		Load("Examples");
+		Run("wait 59");
+		LineRenderer[] Beams() => Object.FindObjectsOfType<LineRenderer>().Where(l => l.name.StartsWith("Beam")).ToArray();
+		LineRenderer[] beams = Beams();
+		Assert.Equal(120, beams.Length);
+		Assert.InRange(beams[0].startWidth, 0.05f, 0.055f);
+		Assert.InRange(beams[119].startWidth, 0f, 0.01f);
+		Run("press Space", "wait 1", "release Space", "wait 1");
+		Assert.Equal(2, Beams().Length);
 	}
 
-	// Spline examples: animators along a straight spline (position, phase offset, closest point, custom value, car offset, gravity).
+	// Spline examples (Examples scene): animators along a straight spline (position, phase offset, closest point, custom value, car offset, gravity).
 	[Fact]
 	public void Splines_Animators()
 	{
-		Spline line = Line("Line", Vector3.zero, new Vector3(10f, 0f, 0f));
-		var anim = Add<SplineAnimator>("Animator");
-		anim.spline = line;
-		anim.wrapMode = WrapMode.Loop;
-		anim.offSet = 0.25f;
-		var follow = Add<SplineAnimatorClosestPoint>("Follower");
-		follow.spline = line;
-		follow.target = Add<Transform>("Target", new Vector3(7f, 5f, 0f));
-		follow.offset = 0.1f;
-		var colored = Add<SplineAnimatorCustomValue>("Colored");
-		colored.spline = line;
-		colored.speed = 0.25f;
-		colored.gameObject.AddComponent<MeshRenderer>().sharedMaterial = new Material();
-		var car = Add<CarAnimator>("Car");
-		car.spline = line;
-		car.speed = 0.25f;
-		var body = Add<Rigidbody>("Body", new Vector3(10f, 5f, 0f));
-		body.mass = 2f;
-		body.gameObject.AddComponent<SplineGravitySimulator>().spline = line;
-		Run("wait 60");
+		Load("Examples");
+		Run("wait 59");
+		var anim = Object.FindObjectOfType<SplineAnimator>();
+		var follow = Object.FindObjectOfType<SplineAnimatorClosestPoint>();
+		var colored = Object.FindObjectOfType<SplineAnimatorCustomValue>();
+		var car = Object.FindObjectOfType<CarAnimator>();
+		var body = Object.FindObjectOfType<SplineGravitySimulator>().rigidbody;
 		Near(new Vector3(5f, 0f, 0f), anim.transform.position);
 		Near(Vector3.right, anim.transform.forward);
 		Near(new Vector3(9f, 0f, 0f), follow.transform.position, 0.05f);
@@ -141,14 +110,14 @@ public class EffectTests : GameTest
 		Assert.Equal(10f, body.position.x, 3);
 	}
 
-	// Spline examples: nodes added and removed at runtime, a walk across a branching junction, mesh modifiers, vector interpolation.
+	// Spline examples (Examples scene): nodes added and removed at runtime, a walk across a branching junction, mesh modifiers, vector interpolation.
 	[Fact]
 	public void Splines_NodesBranchesModifiersInterpolation()
 	{
-		var creator = Add<NodeCreator>("Creator");
-		creator.spline = Line("Path", Vector3.zero, new Vector3(0f, 0f, 5f));
-		creator.splineMesh = Add<MeshFilter>("PathMesh").gameObject.AddComponent<SplineMesh>();
-		creator.splineMesh.segmentCount = 6;
+		float start = Time.time;
+		Load("Examples");
+		GameObject.Find("Imagefill").SetActive(false); // Space is its Jump too: it would reload the scene
+		var creator = Object.FindObjectOfType<NodeCreator>();
 		Run("press D", "wait 30", "release D", "press Space", "wait 1", "release Space", "wait 1");
 		Near(new Vector3(2f, 0f, 0f), creator.transform.position);
 		Assert.Equal(4, creator.spline.SplineNodes.Length);
@@ -159,18 +128,10 @@ public class EffectTests : GameTest
 		Assert.Equal(new Vector3(0f, 0f, 5f), creator.spline.SplineNodes[0].transform.position);
 		Assert.Equal(6, creator.splineMesh.segmentCount);
 
-		var walker = Add<BranchingSplineDemo>("Walker");
-		walker.bSpline = Add<BranchingSpline>("Branches");
-		walker.bSpline.splines.Add(Line("A", Vector3.zero, new Vector3(10f, 0f, 0f)));
-		walker.bSpline.splines.Add(Line("B", new Vector3(20f, 0f, 0f), new Vector3(0f, 10f, 0f)));
-		var sine = Add<SplineSineScaleModifier>("Sine");
-		sine.gameObject.AddComponent<AlterSineMeshModifier>().meshModifier = sine;
-		var twist = Add<SplineTwistModifier>("Twist");
-		twist.gameObject.AddComponent<AlterTwistMeshModifier>().meshModifier = twist;
-		var vectors = Add<VectorArrayInterpolation>("Vectors");
-		vectors.vectorData = Enumerable.Range(0, 5).Select(i => new Vector3(i, 0f, 0f)).ToArray();
-		vectors.animatedObject = Add<Transform>("Animated");
-		float start = Time.time;
+		var walker = Object.FindObjectOfType<BranchingSplineDemo>();
+		var sine = Object.FindObjectOfType<SplineSineScaleModifier>();
+		var twist = Object.FindObjectOfType<SplineTwistModifier>();
+		var vectors = Object.FindObjectOfType<VectorArrayInterpolation>();
 		Run("press UpArrow", "wait 150", "release UpArrow", "wait 31");
 		Near(new Vector3(20f, 5f, 0f), walker.transform.position, 0.05f);
 		Assert.Equal(2f * (Time.time - start), sine.offset, 2);

@@ -22,7 +22,7 @@ public abstract class MenuTestBase : GameTest
 		(MenuStateMachine.StartFromModeSelect, ModeSelectCube.ShowingHighscores, ModeSelectCanvas.IsFacebook) = (false, false, false);
 		Load("MainMenu");
 		WaitFor(() => !FadeManager.IsFading, 90);
-		if (button != null) Run("click " + button, "wait 5");
+		if (button != null) Run("click " + button, "wait 10");
 	}
 
 	// Clicks a button that starts a game and waits for the game scene.
@@ -61,16 +61,15 @@ public class MenuTests : MenuTestBase
 		Assert.Equal(first + 1, Metric("flow.firstLaunch"));
 	}
 
-	// Menu pages: the buttons switch pages after the set delay; name and apparel prompts; first and later apparel visits counted apart.
+	// Menu pages: the buttons switch pages after the delay they set; name and apparel prompts; first and later apparel visits counted apart.
 	[Fact]
 	public void MenuButtonsSwitchPagesWithPromptsAndMetrics()
 	{
 		Menu();
 		Assert.True(Shown("IntroPage") && Shown("NamePrompt") && !Shown("ApparelPrompt") && !Shown("SettingsPage"));
-		UnityEngine.Object.FindObjectOfType<MenuStateMachine>().SetChangeDelay(0.5f);
-		Run("click Settings", "wait 20");
+		Run("click Settings", "wait 5");
 		Assert.True(Shown("IntroPage"));
-		Run("wait 20");
+		Run("wait 5");
 		Assert.True(Shown("SettingsPage") && !Shown("IntroPage"));
 		PlayerPrefs.SetInt("tutorialDone", 1);
 		PlayerPrefs.SetInt("userNameSet", 1);
@@ -90,7 +89,7 @@ public class MenuTests : MenuTestBase
 	public void AdsShowOncePerMenuAndRemoveAdsNeedsPayment()
 	{
 		PlayerPrefs.SetInt("tutorialDone", 1);
-		string log = Log(() => { Menu("Start"); Run("click Back", "wait 5", "click Start", "wait 5"); });
+		string log = Log(() => { Menu("Start"); Run("click Back", "wait 10", "click Start", "wait 10"); });
 		Assert.Single(Regex.Matches(log, "show interstitial"));
 		Run("click RemoveAds");
 		Assert.True(Shown("RemoveAds"));
@@ -99,7 +98,7 @@ public class MenuTests : MenuTestBase
 		Run("click RemoveAds");
 		Assert.False(Shown("RemoveAds"));
 		Assert.Equal(1, PlayerPrefs.GetInt("EXTRA_NOADS_purchased"));
-		log = Log(() => { Menu("Start"); Run("click Back", "wait 5", "click Start", "wait 5"); });
+		log = Log(() => { Menu("Start"); Run("click Back", "wait 10", "click Start", "wait 10"); });
 		Assert.DoesNotContain("show interstitial", log);
 	}
 

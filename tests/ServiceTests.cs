@@ -83,7 +83,9 @@ public class ServiceTests : MenuTestBase
 		OFCAuthWizard auth = OFCAuthWizard.Instance;
 		Assert.True(WaitFor(() => auth.IsAuthenticated));
 		Assert.Equal("Player" + auth.UserId, auth.UserName);
-		Run("set Name Zed", "click Save", "click Back", "wait 5");
+		Assert.Equal("", Run("set Name", "click Save"));
+		Assert.Equal(0, PlayerPrefs.GetInt("userNameSet"));
+		Run("set Name Zed", "click Save", "click Back", "wait 10");
 		Assert.False(Shown("NamePrompt"));
 		var device = new JObject { ["DeviceId"] = PlayerPrefs.GetString("deviceId") };
 		Assert.True(WaitFor(() => (string)Setup.Post("User/Authenticate/", device)["Name"] == "Zed", 100));

@@ -1,4 +1,4 @@
-// Stands in for the game's server: the HTTP protocol of users and highscores on a loopback port, plus a TCP sink for metric lines.
+// Stands in for the game's server: the HTTP protocol of users and highscores on a loopback port, plus a TCP sink for metric lines (shown on standard error).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -23,10 +24,13 @@ namespace Backend
 		readonly List<string> metrics = new List<string>();
 		HttpListener http;
 		TcpListener sink;
+		int open;
 
 		public string Url { get; private set; }
 		public int SinkPort { get; private set; }
 		public string[] Metrics { get { lock (metrics) return metrics.ToArray(); } }
+		// A metric connection is waiting or being read.
+		public bool Receiving => Volatile.Read(ref open) > 0 || sink.Pending();
 
 		public void Start()
 		{
@@ -56,12 +60,20 @@ namespace Backend
 			{
 				TcpClient client;
 				try { client = await sink.AcceptTcpClientAsync(); } catch (Exception) { return; }
+				Interlocked.Increment(ref open);
 				_ = Task.Run(async () =>
 				{
-					using (client)
-					using (var reader = new StreamReader(client.GetStream()))
-						for (string line; (line = await reader.ReadLineAsync()) != null;)
-							lock (metrics) metrics.Add(line);
+					try
+					{
+						using (client)
+						using (var reader = new StreamReader(client.GetStream()))
+							for (string line; (line = await reader.ReadLineAsync()) != null;)
+							{
+								lock (metrics) metrics.Add(line);
+								Console.Error.WriteLine("metric " + line);
+							}
+					}
+					finally { Interlocked.Decrement(ref open); }
 				});
 			}
 		}
