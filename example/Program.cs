@@ -172,8 +172,8 @@ public static class Commands
         if (p != null && Application.loadedLevelName == "MainScene")
             s.Append(string.Format(CultureInfo.InvariantCulture, "\n  player: {0}, timer {1:0.00}, position ({2:0.0}, {3:0.0}), {4}",
                 p.isDead ? "dead" : "alive", Game.timer + Game.BonusTime, p.transform.position.x, p.transform.position.y, p.isSurfaced ? "surfaced" : "in the air"));
-        if (Application.loadedLevelName == "Examples")
-            foreach (Transform t in Scenes.Moving)
+        if (Scenes.Moving != null)
+            foreach (Transform t in Scenes.Moving.Where(t => t && t.gameObject.activeInHierarchy))
                 s.Append(string.Format(CultureInfo.InvariantCulture, "\n  {0}: ({1:0.00}, {2:0.00}, {3:0.00})", t.name, t.position.x, t.position.y, t.position.z));
         foreach (AudioSource a in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(a => a.isPlaying))
             s.Append(string.Format(CultureInfo.InvariantCulture, "\n  audio: {0} {1:0.00}", a.clip.name, a.volume));

@@ -9,7 +9,7 @@ namespace Example;
 public static class Scenes
 {
     public static readonly Vector3 StartPosition = new Vector3(0f, 40f, 0f);
-    // What the examples in the Examples scene move, for the screen.
+    // What moves in the scene for the screen to show: the examples, the menu's wobbling cube holder.
     public static Transform[] Moving;
 
     public static void Register()
@@ -93,6 +93,7 @@ public static class Scenes
         cube.canvas = page.AddComponent<Canvas>();
         GameObject holder = Go("CubeHolder", page.transform);
         holder.AddComponent<Wobbler>().wobbleCurve = Ease();
+        Moving = new[] { holder.transform };
         GameObject box = Go("Cube", holder.transform);
         box.AddComponent<MeshFilter>().mesh = new Mesh { name = "Cube", vertices = new[] { -Vector3.one, Vector3.one, Vector3.up, Vector3.right } };
         box.AddComponent<Wobble>().curve = Ease();

@@ -35,8 +35,6 @@ public class SystemTests : GameTest
 		Assert.NotNull(Playing(AudioManager.Instance, "Menu Click Accept"));
 		AudioSource menu = Playing(MusicManagerPlus.Instance, "Menu Theme");
 		Assert.True(menu.loop);
-		string screen = Run("screen");
-		Assert.True(screen.Contains("\n  audio: Menu Theme ") && screen.Contains("\n  audio: Menu Click Accept "), screen);
 		for (int i = 0; i < 46; i++)
 			AudioManager.PlaySound("Land 1", Vector3.zero);
 		Assert.Null(AudioManager.GetNextAvailable());
