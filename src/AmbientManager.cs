@@ -56,6 +56,9 @@ public class AmbientManager : MonoBehaviour
 		AudioSource source = GetNextAvailable();
 		source.clip = AmbientClip;
 		source.bypassEffects = true;
+		// The source may last have played a random event far away at a lower pitch.
+		source.pitch = 1f;
+		source.transform.position = transform.position;
 		source.volume = 0;
 		source.Play();
 

@@ -267,8 +267,7 @@ public class BasePlayer : MonoBehaviour {
         // The half step adds half of the last physics movement and rotates trueUp by half of the
         // last angle change.
         trueMove = trueMove + prevMove * 0.5f;
-        // prevDirChange comes from Vector2.Angle, which has no sign, so the half rotation always
-        // turns the same way.
+        // prevDirChange is signed, so the half rotation turns the way the last step turned.
         float angle = Mathf.Deg2Rad * prevDirChange * 0.5f;
         float cos = Mathf.Cos(angle);
         float sin = Mathf.Sin(angle);
@@ -372,7 +371,7 @@ public class BasePlayer : MonoBehaviour {
         MeshAnimator.SetFloat("RunSpeed", animationRunSpeed * speedBalance);
         // prevMove and prevDirChange store this step's change for HalfUpdate to reuse.
         prevMove = trueMove - prevPosition;
-        prevDirChange = -Vector2.Angle(trueUp, prevUp);
+        prevDirChange = Vector2.Angle(trueUp, prevUp) * Mathf.Sign(prevUp.x * trueUp.y - prevUp.y * trueUp.x);
     }
 
     protected void SurfacedLateUpdate() {

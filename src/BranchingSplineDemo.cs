@@ -35,7 +35,7 @@ public class BranchingSplineDemo : MonoBehaviour
     private BranchingSplinePath JunctionController(BranchingSplineParameter currentParameter, List<BranchingSplinePath> possiblePaths)
     {
         // Select one of the possible paths at random
-        int pathIndex = (int)(Random.value * possiblePaths.Count);
+        int pathIndex = Random.Range(0, possiblePaths.Count);
         return possiblePaths[pathIndex];
     }
 }

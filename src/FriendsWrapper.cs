@@ -223,7 +223,7 @@ public class FriendsWrapper{
             savedTimeScale = Time.timeScale;
             Time.timeScale = 0;
         }
-        else
+        else if (isGameShown)
         {
             Time.timeScale = savedTimeScale;
         }

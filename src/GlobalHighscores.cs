@@ -86,6 +86,8 @@ public class GlobalHighscores {
 
     private static void SavePlayerPrefs(GameMode mode, JArray jArray) {
         Debug.Log(mode);
+        // A shorter list than the cached one leaves no old entries behind it.
+        ClearCached(mode);
         int index = 1;
         foreach (JToken jToken in jArray) {
             jToken["Version"] = 9;

@@ -27,6 +27,7 @@ public class HighscorePanel : MonoBehaviour
     public void OnDestroy()
     {
         GlobalHighscores.OnNewFriendHighscoreDownloaded -= OnFacebookFriendLoaded;
+        FriendsWrapper.OnOFCFriendsLoaded -= OnOFCFriendsLoaded;
     }
 
     public void Init(GameMode mode, bool isFacebook = false)

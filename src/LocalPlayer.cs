@@ -194,7 +194,7 @@ public class LocalPlayer : BasePlayer
         testTransform.up = (Vector2.Lerp(ClosestPosTransform.position, col.contacts[0].point, 0.5f) - (Vector2)n.transform.position).normalized;
 
         int lerpDirection = n.flipped ? 1 : -1;
-        float speedValue = Vector2.Dot((testTransform.right * GetAbsoluteSpeed()).normalized, playerDir.normalized);
+        float speedValue = Vector2.Dot((testTransform.right * GetAbsoluteSpeed()).normalized, fixedUpdatePlayerDir.normalized);
 
         // Moving against the node's direction while jumping or not falling steeply reverses the
         // walk direction instead of giving a negative speed.

@@ -239,6 +239,7 @@ public class MenuStateMachine : MonoBehaviour
         {
             return;
         }
+        isChangingState = true;
         StartCoroutine(WaitForStateChange(state));
     }
 

@@ -57,6 +57,7 @@ public class MusicManager : MonoBehaviour {
 			nowPlaying = 0;
 		}
 
+		audioSources[nowPlaying].clip = clip;
 		StartCoroutine(FadeBetween(prevPlaying, fadeTime));
 
 	}

@@ -15,13 +15,13 @@ public class OnButton : MonoBehaviour
 
     private void Update()
     {
-        // Key presses within 0.2 s of enabling are ignored, so the key that opened a page cannot
-        // also press a button on it.
+        // Key presses within 0.2 s of enabling are ignored, held keys too, so the key that opened a
+        // page cannot also press a button on it.
         if (Time.time > lastEnableTime + 0.2f && Input.GetKeyDown(Key))
         {
             OnButtonClick();
         }
-        else if (Holdable && Input.GetKey(Key))
+        else if (Holdable && Time.time > lastEnableTime + 0.2f && Input.GetKey(Key))
         {
             OnButtonClick();
         }

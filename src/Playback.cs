@@ -54,9 +54,12 @@ public class Playback : MonoBehaviour
     /// </summary>
     private void GetNextEvent()
     {
-        // When the events run out, nextEvent keeps the last event.
+        // When the events run out, there is no next event, so the last one does not run again.
         if (recording.RecordedEvents.Count < 1)
+        {
+            nextEvent = null;
             return;
+        }
 
         nextEvent = recording.RecordedEvents[0];
 
@@ -74,7 +77,7 @@ public class Playback : MonoBehaviour
 
         // Below 1 rather than at 0, so an event recorded with 0 steps still fires on the next
         // step.
-        if (nextEventTimestepCountdown < 1)
+        if (nextEventTimestepCountdown < 1 && nextEvent != null)
             ExecuteEvent();
     }
 
@@ -141,7 +144,7 @@ public class Playback : MonoBehaviour
         GetNextEvent();
 
         // Events recorded with 0 steps since the previous one fire in the same fixed step.
-        if (nextEvent.TimeSteps == 0 && recording.RecordedEvents.Count > 0)
+        if (nextEvent != null && nextEvent.TimeSteps == 0 && recording.RecordedEvents.Count > 0)
         {
             ExecuteEvent();
         }
@@ -157,7 +160,7 @@ public class Playback : MonoBehaviour
         // here are never executed.
         while (true)
         {
-            if (timesteps < nextEvent.TimeSteps)
+            if (nextEvent == null || timesteps < nextEvent.TimeSteps)
                 break;
 
             timesteps -= nextEvent.TimeSteps;
@@ -165,7 +168,8 @@ public class Playback : MonoBehaviour
         }
         // E.g. 150 steps to skip and a next event 20 steps after 140 steps already consumed gives
         // a countdown of 10.
-        nextEventTimestepCountdown = nextEvent.TimeSteps - timesteps;
+        if (nextEvent != null)
+            nextEventTimestepCountdown = nextEvent.TimeSteps - timesteps;
 
     }
 }

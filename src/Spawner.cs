@@ -157,7 +157,7 @@ public class Spawner : MonoBehaviour
             }
             if ((float)r.NextDouble() < Mathf.Min(GameSettings.DangerAreaBaseRate * intensity, 0.12f)) {
                 Vector2 position = new Vector2(sqr.x, sqr.y) + new Vector2(OFCRandom.RandomFloatRange(Grid.N*0.2f, Grid.N*0.8f, r), OFCRandom.RandomFloatRange(Grid.N*0.2f, Grid.N*0.8f, r));
-                Transform prefab = Game.library.DangerAreas[r.Next(0, Game.library.DangerAreas.Length-1)];
+                Transform prefab = Game.library.DangerAreas[r.Next(0, Game.library.DangerAreas.Length)];
                 Transform t = PoolManager.Pools["Objects"].Spawn(prefab, position, prefab.rotation);
                 t.localEulerAngles = Vector3.forward*OFCRandom.RandomFloatRange(0f, 360f, r);
                 t.localScale = Vector3.one * OFCRandom.RandomFloatRange(70f, 125f, r);
@@ -233,9 +233,9 @@ public class Spawner : MonoBehaviour
         
         Node returned = null;
         if (nodesForSize.Count != 0) {
-            returned = nodesForSize[rand.Next(0, nodesForSize.Count-1)];
+            returned = nodesForSize[rand.Next(0, nodesForSize.Count)];
         } else if (scalableNodes.Count > 0) {
-            returned = scalableNodes[rand.Next(0, scalableNodes.Count - 1)];
+            returned = scalableNodes[rand.Next(0, scalableNodes.Count)];
         }
         
         return returned; 

@@ -49,6 +49,7 @@ public class TutorialPlatformPanel : MonoBehaviour
 			return;
 
 		jumpTime = Time.time;
+		isJumping = true;
 		foreach(Graphic g in JumpGlows) {
 			g.color = Color.white;
 		}

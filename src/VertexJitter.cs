@@ -105,9 +105,8 @@ public class VertexJitter : MonoBehaviour {
 	}
 	
 	void Reset() {
-		// Also cancels the repeating jitter and restores the rest shape, on despawn as well as
-		// disable.
-		enabled = false;
+		// Cancels the repeating jitter and restores the rest shape, on despawn as well as disable;
+		// the component stays enabled, so OnEnable starts the jitter again on the next activation.
 		CancelInvoke();
 		if(basePos != null)
 			mesh.vertices = basePos;

@@ -42,7 +42,7 @@ public class EffectTests : GameTest
 		Assert.Equal(2f, graphics.localPosition.x, 2);
 	}
 
-	// Effects on built objects: vertex jitter and its explosion, rotation, seeded start rotations; the Examples scene's beam fill, which Space reloads.
+	// Effects on built objects: vertex jitter (again after switching off and on) and its explosion, rotation, seeded start rotations; the Examples scene's beam fill, which Space reloads.
 	[Fact]
 	public void Effects_OnObjects()
 	{
@@ -58,6 +58,12 @@ public class EffectTests : GameTest
 		Assert.Contains(mesh.vertices, v => v.magnitude != 1f);
 		jitter.Explosion();
 		Assert.True(WaitFor(() => mesh.vertices.Any(v => Mathf.Abs(v.magnitude - 1f) > 0.5f), 30));
+		// Switched off and on again, it jitters again.
+		filter.gameObject.SetActive(false);
+		filter.gameObject.SetActive(true);
+		Assert.All(mesh.vertices, v => Assert.Equal(1f, v.magnitude, 3));
+		Run("wait 6");
+		Assert.Contains(mesh.vertices, v => v.magnitude != 1f);
 
 		var spinner = Add<Rotate>("Spinner");
 		spinner.zSpeed = 90f;

@@ -114,6 +114,21 @@ public class RunTests : GameTest
 		Assert.True(WaitFor(() => capsules.All(c => !c.gameObject.activeSelf), 600));
 		Assert.Equal(capsules.Sum(c => c.Scale) * 0.2f, Game.BonusTime, 3);
 		Assert.True(p.isSurfaced && !p.isDead);
+
+		// A rock brought under the flying runner right after a frame without a physics step: the
+		// landing still takes the runner's speed along it from the last physics step.
+		p = Play(GameMode.Easy);
+		Run("wait 20");
+		Assert.True(Boost(6));
+		Run("wait 10");
+		Vector3 at;
+		do { at = p.transform.position; Host.Frame(); } while (p.transform.position != at);
+		Nodes().First(n => n.name == "rock40(Clone)").transform.position = at + Vector3.down * 41f;
+		Host.Frame();
+		Assert.True(p.isSurfaced);
+		Drown();
+		JToken landing = JObject.Parse(OFCIO.GetLocalRecording("Easy"))["recording"].Last(e => (int)e["t"] == (int)Recording.EventType.Surface);
+		Assert.True((float)landing["data"]["lv"] > 0.05f);
 	}
 
 	// The level: one seed fills its places with the same nodes (prefab, place, size), another seed others; the unique node
@@ -151,10 +166,18 @@ public class RunTests : GameTest
 		}
 		Assert.Empty(Extras());
 		Assert.Equal(level, Build(GameMode.Easy, Seed));
+		// Nodes of the same size are each chosen for places of that size.
+		GameSettings.SetMode(GameMode.Easy);
+		Application.LoadLevel("MainScene");
+		PoolManager.Pools["Nodes"].prefabs["rock15b"] = Prefabs.Round(Host.NewPrefab("rock15b"), 15f).transform;
+		Run("wait 4");
+		Assert.Contains(Nodes(), n => n.name == "rock15(Clone)");
+		Assert.Contains(Nodes(), n => n.name == "rock15b(Clone)");
 		Assert.NotEqual(level, Build(GameMode.Easy, Seed + 1));
 
 		Build(GameMode.Hard, Seed);
 		Assert.Contains(Extras(), t => t.CompareTag("Dangerous"));
+		Assert.All(Prefabs.DangerAreas, d => Assert.Contains(Extras(), t => t.name == d.name + "(Clone)"));
 		Build(GameMode.SecretA, Seed);
 		Assert.Contains(Extras(), t => t.GetComponent<Rotate>() && t.GetComponent<LineRenderer>());
 	}
@@ -382,11 +405,19 @@ public class RunTests : GameTest
 		playback.SetTimestep(10);
 		Assert.True(FlippedAfter(30));
 		Assert.False(FlippedAfter(20));
+		// The last event plays once; skipping past an end whose last event has no steps of its own
+		// returns and plays nothing.
+		playback.Init(JObject.Parse(Ghost((flip, 10)))["recording"] as JArray);
+		Assert.True(FlippedAfter(15));
+		Assert.True(FlippedAfter(1));
+		playback.Init(JObject.Parse(Ghost((flip, 10), (flip, 0)))["recording"] as JArray);
+		Assert.True(System.Threading.Tasks.Task.Run(() => playback.SetTimestep(20)).Wait(5000));
+		Assert.True(FlippedAfter(20));
 	}
 
 	// A mode without a saved recording reads "null" and its ghost is switched off, also for a
-	// challenge whose ghost download has not arrived; a recording of another seed removes the
-	// ghost; neither logs an exception.
+	// challenge whose ghost download has not arrived, and switched on when the download arrives;
+	// a recording of another seed removes the ghost; neither logs an exception.
 	[Fact]
 	public void GhostWithoutRecording()
 	{
@@ -397,6 +428,9 @@ public class RunTests : GameTest
 			(GhostPlayer.TempRecordingGameMode, GhostPlayer.TempRecording) = (GameMode.Hard, null);
 			Play(GameMode.Hard);
 			Assert.True(GhostPlayer.MainGhost && !GhostPlayer.MainGhost.gameObject.activeSelf);
+			GhostPlayer.OnGhostFileLoaded(Ghost((Recording.EventType.Die, 100000)), false);
+			Assert.True(GhostPlayer.MainGhost.gameObject.activeSelf);
+			GhostPlayer.TempRecording = null;
 			OFCIO.SaveRecording("Hard", Ghost().Replace(Seed.ToString(), (Seed + 1).ToString()));
 			GhostPlayer.MainGhost = null;
 			Play(GameMode.Hard);

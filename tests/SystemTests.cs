@@ -74,7 +74,7 @@ public class SystemTests : GameTest
 		Assert.True(Mathf.Abs(start - 40f) < 3f || Mathf.Abs(start - 80f) < 3f, "started at " + start);
 	}
 
-	// Audio: ambient bed looped with overlapping copies and random far events; music crossfade in step.
+	// Audio: ambient bed looped with overlapping copies and random far events; music crossfade in step to the asked clip.
 	[Fact]
 	public void Audio_AmbientLoopAndMusicCrossfade()
 	{
@@ -82,7 +82,7 @@ public class SystemTests : GameTest
 		var g = new GameObject("Ambient");
 		var am = g.AddComponent<AmbientManager>();
 		am.AmbientClip = Clip("Bed", 3f);
-		am.RandomEventClips = new[] { Clip("Gust", 10f) };
+		am.RandomEventClips = new[] { Clip("Gust", 0.1f) };
 		am.randomEventRate = 1f;
 		Source("Source", g.transform);
 		Run("wait 3");
@@ -92,16 +92,20 @@ public class SystemTests : GameTest
 		Assert.Equal(2, g.GetComponentsInChildren<AudioSource>().Count(s => s.isPlaying && s.clip == am.AmbientClip));
 		Assert.True(WaitFor(() => Playing(am, "Gust") != null, 80));
 		Assert.InRange(Playing(am, "Gust").transform.position.magnitude, 649f, 751f);
+		// The bed takes the sources that gusts played on, at the manager and at normal pitch.
+		for (int i = 0; i < 600; i++, Host.Frame())
+			Assert.All(g.GetComponentsInChildren<AudioSource>().Where(s => s.isPlaying && s.clip == am.AmbientClip), s => Assert.True(s.pitch == 1f && s.transform.position.magnitude < 1f));
 
 		var m = new GameObject("Music").AddComponent<MusicManager>();
 		m.clips = new[] { Clip("A", 60f), Clip("B", 60f) };
-		m.audioSources = new[] { Source("A", m.transform, m.clips[0]), Source("B", m.transform, m.clips[1]) };
+		m.audioSources = new[] { Source("A", m.transform), Source("B", m.transform) };
 		m.volume = 0.8f;
 		m.fadeCurve = new AnimationCurve(new Keyframe(0f, 0f, 1f, 1f), new Keyframe(1f, 1f, 1f, 1f));
 		m.Play("A");
 		Run("wait 60");
 		m.Play("B", 0.5f);
 		AudioSource a = m.audioSources[0], b = m.audioSources[1];
+		Assert.Equal(m.clips[1], b.clip);
 		Assert.Equal(a.time, b.time, 3);
 		Run("wait 15");
 		Assert.InRange(b.volume, 0.3f, 0.5f);
