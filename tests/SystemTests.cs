@@ -13,11 +13,10 @@ public class SystemTests : GameTest
 
 	static AudioClip Clip(string name, float length) => new AudioClip { name = name, length = length };
 
-	static AudioSource Source(string name, Transform parent, AudioClip clip = null)
+	static AudioSource Source(string name, Transform parent)
 	{
 		var s = new GameObject(name).AddComponent<AudioSource>();
 		s.transform.parent = parent;
-		s.clip = clip;
 		return s;
 	}
 
