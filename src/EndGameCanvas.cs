@@ -24,7 +24,7 @@ public class EndGameCanvas : MonoBehaviour
         // Drops one trailing digit so numbered variants share one counter, e.g. "fall2" becomes
         // "fall" and "fall12" becomes "fall1". The description below still uses the full key.
         ds = int.TryParse(ds[ds.Length - 1].ToString(), out unused) ? ds.Remove(deathString.Length - 1) : ds;
-        RealTimeTcpLogger.TrySend("ofc." + 1016 + ".deathTypes." + ds + ":1|c");
+        RealTimeTcpLogger.TrySend("ofc." + Game.VersionNumber + ".deathTypes." + ds + ":1|c");
         
         ReturnText.text = LocalizationManager.GetString("return");
         RetryText.text = LocalizationManager.GetString(
@@ -97,7 +97,7 @@ public class EndGameCanvas : MonoBehaviour
     }
 
     private void LogRetries() {
-        RealTimeTcpLogger.TrySend("ofc." + 1016 + ".retries." + GameSettings.CurrentMode + ":" + retries + "|ms");
+        RealTimeTcpLogger.TrySend("ofc." + Game.VersionNumber + ".retries." + GameSettings.CurrentMode + ":" + retries + "|ms");
         retries = 0;
     }
 }

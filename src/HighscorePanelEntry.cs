@@ -20,9 +20,9 @@ public class HighscorePanelEntry : MonoBehaviour
         // A view is counted when ViewMode is set, and a challenge only when the row belongs to
         // someone else.
         if (GhostPlayer.ViewMode)
-            RealTimeTcpLogger.TrySend("ofc." + 1016 + ".highscoreViews:1|c");
+            RealTimeTcpLogger.TrySend("ofc." + Game.VersionNumber + ".highscoreViews:1|c");
         else if (!IsLocalPlayer.activeSelf)
-            RealTimeTcpLogger.TrySend("ofc." + 1016 + ".highscoreChallenges:1|c");
+            RealTimeTcpLogger.TrySend("ofc." + Game.VersionNumber + ".highscoreChallenges:1|c");
 
         ParentCanvas.Challenge(HighscoreId, Seed);
         GhostPlayer.TempRecordingCurrentScore = score;

@@ -113,7 +113,7 @@ public class SettingsPanel : MonoBehaviour {
             // The counter event is sent only the first time a name is ever set. The flag below
             // stops repeats.
             if (PlayerPrefs.GetInt("userNameSet", 0) == 0) {
-                RealTimeTcpLogger.TrySend("ofc." + 1016 + ".flow.setUserName:1|c");
+                RealTimeTcpLogger.TrySend("ofc." + Game.VersionNumber + ".flow.setUserName:1|c");
             }
 			PlayerPrefs.SetInt("userNameSet", 1);
             OFCAuthWizard.Instance.SetUserName(tempUserName);

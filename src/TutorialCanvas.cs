@@ -41,7 +41,7 @@ public class TutorialCanvas : MonoBehaviour
 	public void LoadNext(){
 		// The counter is sent only the first time the lesson is finished.
 		if(PlayerPrefs.GetInt("tutorialDone",0) == 0)
-			RealTimeTcpLogger.TrySend("ofc." + 1016 + ".flow.tutorialDone:1|c");
+			RealTimeTcpLogger.TrySend("ofc." + Game.VersionNumber + ".flow.tutorialDone:1|c");
 
 		PlayerPrefs.SetInt("tutorialDone", 1);
 		GameSettings.SetMode(PlayAfterDone);
