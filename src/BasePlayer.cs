@@ -321,7 +321,7 @@ public class BasePlayer : MonoBehaviour {
 
             #region Old Move
             trueMove = newPos;
-            Vector3 upVector = ValidateUp(lastSurfacedNode.collider2D, (Vector2)direction, transform.position);
+            Vector3 upVector = ValidateUp(lastSurfacedNode.collider2D, direction, transform.position);
             upVector.z = 0f;
             trueUp = upVector.normalized;
             UpdateBalanceAngle(upVector.normalized, halfUpdate);
@@ -438,7 +438,7 @@ public class BasePlayer : MonoBehaviour {
             fallAcceleration += Time.fixedDeltaTime * accFallMod * 120f;
         }
         if (!jumping) {
-            AllGraphicsParent.transform.up = (Vector2)Vector2.Lerp(AllGraphicsParent.transform.up, playerAngleHandler.GetJumpAngle(), 10f * Time.fixedDeltaTime);
+            AllGraphicsParent.transform.up = Vector2.Lerp(AllGraphicsParent.transform.up, playerAngleHandler.GetJumpAngle(), 10f * Time.fixedDeltaTime);
         } else {
             AllGraphicsParent.transform.up = Vector2.Lerp(AllGraphicsParent.transform.up, (Vector2)playerDir.normalized, Time.fixedDeltaTime * 10f);
         }
@@ -547,8 +547,6 @@ public class BasePlayer : MonoBehaviour {
         Vector2 resultUp = (newBehind + newForward).normalized;
         if (Vector2.Dot(up, resultUp) < 0f)
             resultUp = -resultUp;
-        Vector3 a = resultUp;
-        if (lastSurfacedNode.flipped) a.z = -a.z;
         return resultUp;
     }
 

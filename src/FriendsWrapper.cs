@@ -393,8 +393,7 @@ public class FriendsWrapper{
             }
             catch
             {
-                long idd = (long)fjValue["id"];
-                id = idd.ToString();
+                id = ((long)fjValue["id"]).ToString();
             }
             InvitableFriend friend = new InvitableFriend
             {

@@ -108,10 +108,9 @@ public class GhostPlayer : BasePlayer
     /// </summary>
     public void SetStartRecordingIndex()
     {
-        float timer = Game.timer;
         // Converts elapsed game time to fixed steps, e.g. 3 s at a 0.02 s step gives 150 steps
         // skipped in the recording.
-        int timesteps = Mathf.FloorToInt(timer / Time.fixedDeltaTime);
+        int timesteps = Mathf.FloorToInt(Game.timer / Time.fixedDeltaTime);
         GetComponent<Playback>().SetTimestep(timesteps);
     }
 

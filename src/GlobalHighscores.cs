@@ -145,8 +145,7 @@ public class GlobalHighscores {
     }
 
     private static void Sort(List<HighscoreContainer> entries) {
-        Comparison<HighscoreContainer> compareFunc = new Comparison<HighscoreContainer>(CompareEntries);
-        entries.Sort(compareFunc);
+        entries.Sort(CompareEntries);
     }
 
     private static int CompareEntries(HighscoreContainer a, HighscoreContainer b) {

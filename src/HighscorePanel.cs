@@ -107,8 +107,7 @@ public class HighscorePanel : MonoBehaviour
 
     private void Sort()
     {
-        System.Comparison<HighscorePanelEntry> c = CompareEntries;
-        Entries.Sort(c);
+        Entries.Sort(CompareEntries);
         for (int i = 0; i < Entries.Count; i++)
         {
             HighscorePanelEntry entry = Entries[i];

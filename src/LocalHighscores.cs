@@ -16,14 +16,12 @@ public class LocalHighscores {
             HighScores = new Dictionary<GameMode, double>();
         }
 
-        Array modes = Enum.GetValues(typeof(GameMode));
-        foreach (object mode in modes) {
-            GameMode gm = (GameMode)mode;
-            if(gm == GameMode.None) {
+        foreach (GameMode mode in Enum.GetValues(typeof(GameMode))) {
+            if(mode == GameMode.None) {
                 continue;
             }
-            int localScore = PlayerPrefs.GetInt(gm.ToString() + "_survivalTime_" + 9, 0);
-            HighScores.Add(gm, localScore / 100d);
+            int localScore = PlayerPrefs.GetInt(mode.ToString() + "_survivalTime_" + 9, 0);
+            HighScores.Add(mode, localScore / 100d);
         }
 
         // Get local highscore (data will Not come from the PlayerPrefs!!!)

@@ -46,9 +46,7 @@ public class LocalPlayer : BasePlayer
         }
 
         Game.player = this;
-        SkinHandler.Suit selectedSuit = SkinHandler.SelectedSuit;
-        SkinHandler.Rocket selectedRocket = SkinHandler.SelectedRocket;
-        SetApparel(selectedSuit, selectedRocket, true);
+        SetApparel(SkinHandler.SelectedSuit, SkinHandler.SelectedRocket, true);
 
         base.Start();
 
@@ -229,12 +227,10 @@ public class LocalPlayer : BasePlayer
         float acceleration = speedValue * landValue;
         acceleration = Mathf.Clamp(acceleration, 0f, 0.8f);
 
-        Node node = GetNodeOfSurface(col);
-
         // Debug Object for new recordings
         JObject debugObj = new JObject();
         // Forward to More Landing Sites
-        Land(node, normalizedParam, acceleration, lerpDirection, speedValue, testTransform.up, debugObj);
+        Land(n, normalizedParam, acceleration, lerpDirection, speedValue, testTransform.up, debugObj);
     }
 
     /// <summary>
@@ -400,8 +396,7 @@ public class LocalPlayer : BasePlayer
 
     private Vector2 GetAngle(ContactPoint2D[] points)
     {
-        Vector2 vec;
-        vec = new Vector2();
+        Vector2 vec = new Vector2();
 
         foreach (var p in points)
         {
@@ -415,8 +410,7 @@ public class LocalPlayer : BasePlayer
     }
     private Vector2 GetAvaragePoint(ContactPoint2D[] points)
     {
-        Vector2 vec;
-        vec = new Vector2();
+        Vector2 vec = new Vector2();
 
         foreach (var p in points)
         {

@@ -66,14 +66,13 @@ public class ModeSelectCube : MonoBehaviour
             GameMode.DontTouchGround,
             GameMode.Tutorial
         };
-        foreach (var mode in System.Enum.GetValues(typeof(GameMode)))
+        foreach (GameMode mode in System.Enum.GetValues(typeof(GameMode)))
         {
-            var d = (GameMode)(int)mode;
-            if (nonModes.Contains(d))
+            if (nonModes.Contains(mode))
             {
                 continue;
             }
-            gameModes.Add(d);
+            gameModes.Add(mode);
         }
         // Doom always sits right after Nightmare, and DontTouchGround always comes after all
         // enum-ordered modes.
@@ -388,8 +387,7 @@ public class ModeSelectCube : MonoBehaviour
 
                 Newtonsoft.Json.Linq.JObject jo = Newtonsoft.Json.Linq.JObject.Parse(ghostFile);
 
-                int demoseed = jo.Value<int>("seed");
-                Game.Seed = demoseed;
+                Game.Seed = jo.Value<int>("seed");
                 GhostPlayer.OnGhostFileLoaded(ghostFile, false);
                 GhostPlayer.TempRecordingGameMode = gameModes[currentModeIndex];
             }

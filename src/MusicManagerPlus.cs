@@ -176,14 +176,10 @@ public class MusicManagerPlus : MonoBehaviour
 		curMode = "Main";
 		if (nowPlaying) StartCoroutine(FadeOut(nowPlaying));
 
-		MusicIntensity intensity = MusicIntensities[curIntensityIndex];
-		
-		float startTime = intensity.StartTime;
-
 		AudioSource s = GetNextAvailable();
 		s.loop = false;
 		s.clip = MainClip;
-		s.time = startTime;
+		s.time = MusicIntensities[curIntensityIndex].StartTime;
 		
 		StartCoroutine(FadeIn(s, fadeTime));
 
@@ -213,8 +209,7 @@ public class MusicManagerPlus : MonoBehaviour
 		{
 			t += Time.deltaTime / time;
 
-			float volume = Mathf.Lerp(Settings.MusicVolume * 0.7f, 0f, t);
-			s.volume = volume;
+			s.volume = Mathf.Lerp(Settings.MusicVolume * 0.7f, 0f, t);
 			
 			yield return null;
 		}
@@ -237,8 +232,7 @@ public class MusicManagerPlus : MonoBehaviour
 		{
 			t += Time.deltaTime / time;
 
-			float volume = Mathf.Lerp(0, Settings.MusicVolume * 0.7f, t);
-			s.volume = volume;
+			s.volume = Mathf.Lerp(0, Settings.MusicVolume * 0.7f, t);
 			
 			yield return null;
 		}

@@ -33,14 +33,12 @@ public class OFCRandom
 	{
 		// Each call takes the next value, so results depend on how many generators were handed out
 		// before.
-		System.Random result = new System.Random(tier2Randomizer.Next());
-		return result;
+		return new System.Random(tier2Randomizer.Next());
 	}
 
 	public System.Random GetTier3Randomizer()
 	{
-		System.Random result = new System.Random(tier3Randomizer.Next());
-		return result;
+		return new System.Random(tier3Randomizer.Next());
 	}
 
 	public int GetTileSeed(int gridX, int gridY)

@@ -96,7 +96,7 @@ public class Playback : MonoBehaviour
                     Ghost.Flip();
                     break;
                 case Recording.EventType.Jump:
-                    Vector2 angle = (Vector2)JsonConvert.DeserializeObject<Vector2>(nextEvent.Data["a"].ToString());
+                    Vector2 angle = JsonConvert.DeserializeObject<Vector2>(nextEvent.Data["a"].ToString());
                     Ghost.Jump(angle);
                     break;
                 case Recording.EventType.StopJump:

@@ -174,8 +174,7 @@ public class Recording
                 Type = (EventType)token["t"].Value<int>()
             };
 
-            JToken data;
-            data = token["data"];
+            JToken data = token["data"];
 
             if (data != null)
             {

@@ -85,8 +85,8 @@ public class Spawner : MonoBehaviour
                 continue;
             }
             Transform boundsObject = PoolManager.Pools["Objects"].Spawn(BoundCirclePrefab);
-            boundsObject.localScale = Vector3.one * (float)node.size*2;
-            boundsObject.position = (Vector2)new Vector2(node.x, node.y);
+            boundsObject.localScale = Vector3.one * node.size*2;
+            boundsObject.position = new Vector2(node.x, node.y);
             sqr.SpawnedBounds.Add(boundsObject);
         }
     }

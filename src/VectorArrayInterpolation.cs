@@ -24,7 +24,7 @@ public class VectorArrayInterpolation : MonoBehaviour
         float w = (parameter - startIndex * segmentParam) / segmentParam;
 
         SplineInterpolator interpol = new HermiteInterpolator();
-        Vector3 worldPos = interpol.InterpolateVector((double)w, startIndex, false, vectorData, 0);
+        Vector3 worldPos = interpol.InterpolateVector(w, startIndex, false, vectorData, 0);
 
         animatedObject.transform.position = worldPos;
     }
@@ -39,8 +39,8 @@ public class VectorArrayInterpolation : MonoBehaviour
             // Each point index gets lineResolution line pieces.
             for (float j = 0.0f; j <= 1.0f - valueDifference; j += valueDifference)
             {
-                Vector3 firstPos = interpol.InterpolateVector((double)j, i, false, vectorData, 0);
-                Vector3 secondPos = interpol.InterpolateVector((double)(j + valueDifference), i, false, vectorData, 0);
+                Vector3 firstPos = interpol.InterpolateVector(j, i, false, vectorData, 0);
+                Vector3 secondPos = interpol.InterpolateVector(j + valueDifference, i, false, vectorData, 0);
                 Gizmos.DrawLine(firstPos, secondPos);
             }
         }
