@@ -30,12 +30,12 @@ public class AmbientManager : MonoBehaviour
 	
 	void Start()
 	{
-		AudioSource Source = GetComponentInChildren<AudioSource>();
+		AudioSource template = GetComponentInChildren<AudioSource>();
 		
 		// Ten clones plus the template child make 11 pooled sources.
 		for (int i = 0; i < 10; i++)
 		{
-			GameObject source = (GameObject) Instantiate(Source.gameObject);
+			GameObject source = (GameObject) Instantiate(template.gameObject);
 			source.transform.parent = transform;
 		}
 		

@@ -34,12 +34,12 @@ public class AudioManager : MonoBehaviour
 	{
 		DontDestroyOnLoad(gameObject);
 		
-		AudioSource Source = GetComponentInChildren<AudioSource>();
+		AudioSource template = GetComponentInChildren<AudioSource>();
 		
 		// 45 clones plus the template make 46 sources.
 		for (int i = 0; i < 45; i++)
 		{
-			GameObject source = (GameObject) Instantiate(Source.gameObject);
+			GameObject source = (GameObject) Instantiate(template.gameObject);
 			source.transform.parent = transform;
 		}
 		

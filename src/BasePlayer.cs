@@ -456,8 +456,8 @@ public class BasePlayer : MonoBehaviour {
 
     #region Animation & Landing
     public void CollectTimeCapsule(TimeCapsule c) {
-        Transform pos = c.transform;
-        pos.parent = null;
+        Transform capsuleTransform = c.transform;
+        capsuleTransform.parent = null;
         Game.BonusTime += c.Scale * 0.2f;
         Game.Instance.TimerBoost();
         // Pickup sounds cycle through 1, 2 and 3.
@@ -465,7 +465,7 @@ public class BasePlayer : MonoBehaviour {
             pickupSoundIndex = 1;
         AudioManager.PlaySound("pickup_" + pickupSoundIndex, Camera.main.transform.position);
         pickupSoundIndex++;
-        PoolManager.Pools["Objects"].Despawn(pos);
+        PoolManager.Pools["Objects"].Despawn(capsuleTransform);
     }
     public void LandAnimation(float landValue) {
         MeshAnimator.SetBool("Boost", false);
@@ -732,14 +732,14 @@ public class BasePlayer : MonoBehaviour {
             float mult = Mathf.Lerp(0, valRange, 0.625f);
             Vector2 pos = position + up * mult;
             Vector2 neg = position + -up * mult;
-            bool originBool = col.OverlapPoint(pos);
-            bool originNegBool = col.OverlapPoint(neg);
+            bool posInside = col.OverlapPoint(pos);
+            bool negInside = col.OverlapPoint(neg);
             // The result is whichever direction has its probe outside the collider while the
             // opposite probe is inside. If both or neither probe hits, the input is returned
             // unchanged.
-            if (!originBool && originNegBool) {
+            if (!posInside && negInside) {
                 return up;
-            } else if (originBool && !originNegBool) {
+            } else if (posInside && !negInside) {
                 return -up;
             }
         }

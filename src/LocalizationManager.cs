@@ -38,10 +38,10 @@ public class LocalizationManager
 
 	public static string GetFormattedString(string key, params object[] args)
 	{
-		string @string = LocalizationManager.GetString(key);
+		string format = LocalizationManager.GetString(key);
 		// A missing key yields the marker text, which has no placeholders, so the args are then
 		// dropped silently.
-		return string.Format(@string, args);
+		return string.Format(format, args);
 	}
 
 	private static void FillStrings()

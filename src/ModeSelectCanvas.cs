@@ -41,13 +41,13 @@ public class ModeSelectCanvas : MonoBehaviour
         // only from the parent.
         for (int i = 0; i < achievementCount; i++)
         {
-            var go = (RectTransform)Instantiate(AchievementImage);
-            go.SetParent(AchievementImage.parent);
-            go.anchoredPosition3D = Vector3.zero;
-            go.localEulerAngles = Vector3.zero;
-            go.localScale = Vector3.one;
+            var copy = (RectTransform)Instantiate(AchievementImage);
+            copy.SetParent(AchievementImage.parent);
+            copy.anchoredPosition3D = Vector3.zero;
+            copy.localEulerAngles = Vector3.zero;
+            copy.localScale = Vector3.one;
 
-            achievementImages.Add(go.GetComponent<Image>());
+            achievementImages.Add(copy.GetComponent<Image>());
         }
         foreach (var image in achievementImages)
         {

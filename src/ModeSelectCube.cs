@@ -130,13 +130,13 @@ public class ModeSelectCube : MonoBehaviour
         // Makes one image per DeathAchievements name, the template included.
         for (int i = 0; i < deathNames.Length - 1; i++)
         {
-            var go = (RectTransform)Instantiate(DeathImageBase);
-            go.SetParent(DeathImageBase.parent);
-            go.anchoredPosition3D = Vector3.zero;
-            go.localEulerAngles = Vector3.zero;
-            go.localScale = Vector3.one;
+            var copy = (RectTransform)Instantiate(DeathImageBase);
+            copy.SetParent(DeathImageBase.parent);
+            copy.anchoredPosition3D = Vector3.zero;
+            copy.localEulerAngles = Vector3.zero;
+            copy.localScale = Vector3.one;
 
-            deathImages.Add(go.GetComponent<Image>());
+            deathImages.Add(copy.GetComponent<Image>());
         }
         foreach (var image in deathImages)
         {
@@ -173,13 +173,13 @@ public class ModeSelectCube : MonoBehaviour
         // loop's upper bound.
         for (int i = 0; i < uniqueNames.Length - 2; i++)
         {
-            var go = (RectTransform)Instantiate(AchievementBase);
-            go.SetParent(AchievementBase.parent);
-            go.anchoredPosition3D = Vector3.zero;
-            go.localEulerAngles = Vector3.zero;
-            go.localScale = Vector3.one;
+            var copy = (RectTransform)Instantiate(AchievementBase);
+            copy.SetParent(AchievementBase.parent);
+            copy.anchoredPosition3D = Vector3.zero;
+            copy.localEulerAngles = Vector3.zero;
+            copy.localScale = Vector3.one;
 
-            achievementImages.Add(go.GetComponent<Image>());
+            achievementImages.Add(copy.GetComponent<Image>());
         }
         foreach (var image in achievementImages)
         {

@@ -36,9 +36,8 @@ public class NodeCreator : MonoBehaviour {
             if (nodes.Length < 1)
                 return;
 
-            // This is nodes[0], the first node in the array.
-            SplineNode last = nodes[0];
-            spline.RemoveSplineNode(last);
+            SplineNode first = nodes[0];
+            spline.RemoveSplineNode(first);
 
             splineMesh.segmentCount -= 3;
         }

@@ -14,8 +14,8 @@ public class OFCIO : MonoBehaviour
 		// UTF-16 bytes are what GetLocalRecording and Uncompress decode, so both sides must change
 		// together.
 		byte[] bytes = System.Text.Encoding.Unicode.GetBytes(json);
-		byte[] inArray = GZipStream.CompressBuffer(bytes);
-		string text = Convert.ToBase64String(inArray);
+		byte[] compressed = GZipStream.CompressBuffer(bytes);
+		string text = Convert.ToBase64String(compressed);
 		PlayerPrefs.SetString(gameMode + "_recording", text);
 		return text;
 	}
@@ -23,13 +23,13 @@ public class OFCIO : MonoBehaviour
 	public static string GetLocalRecording(string gameMode)
 	{
 		// The literal "null" marks no recording; a saved payload is Base64 and cannot equal it.
-		string @string = PlayerPrefs.GetString(gameMode + "_recording", "null");
-		if (@string == "null")
+		string saved = PlayerPrefs.GetString(gameMode + "_recording", "null");
+		if (saved == "null")
 		{
 			return "null";
 		}
-		byte[] array = Convert.FromBase64String(@string);
-		byte[] bytes = GZipStream.UncompressBuffer(array);
+		byte[] compressed = Convert.FromBase64String(saved);
+		byte[] bytes = GZipStream.UncompressBuffer(compressed);
 		return System.Text.Encoding.Unicode.GetString(bytes);
 	}
 
@@ -44,8 +44,8 @@ public class OFCIO : MonoBehaviour
 	/// </summary>
 	public static string Uncompress(string compressedString)
 	{
-		byte[] array = Convert.FromBase64String(compressedString);
-		byte[] bytes = GZipStream.UncompressBuffer(array);
+		byte[] compressed = Convert.FromBase64String(compressedString);
+		byte[] bytes = GZipStream.UncompressBuffer(compressed);
 		return System.Text.Encoding.Unicode.GetString(bytes);
 	}
 }

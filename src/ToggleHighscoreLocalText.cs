@@ -14,7 +14,7 @@ public class ToggleHighscoreLocalText : MonoBehaviour
     {
         // The label names the view the toggle switches to: "local_scores" while global highscores
         // are shown.
-        string sceneName = ModeSelectCube.ShowingHighscores ? "local_scores" : "HIGHSCORES";
-        MyText.text = LocalizationManager.GetString(sceneName);
+        string key = ModeSelectCube.ShowingHighscores ? "local_scores" : "HIGHSCORES";
+        MyText.text = LocalizationManager.GetString(key);
     }
 }
